@@ -1,0 +1,35 @@
+// Stand-in for SQL Server's client (System.Data.SqlClient): fills a table with what a command
+// reads from PostgreSQL.
+using System.Data.Common;
+
+namespace System.Data.SqlClient
+{
+    public class SqlDataAdapter
+    {
+        private SqlCommand command;
+
+        public SqlDataAdapter(SqlCommand selectCommand)
+        {
+            command = selectCommand;
+        }
+
+        public int Fill(DataTable dataTable)
+        {
+            using (SqlDataReader reader = command.ExecuteReader())
+            {
+                DbDataReader rows = reader.Reader;
+                for (int i = 0; i < rows.FieldCount; i++)
+                    dataTable.Columns.Add(rows.GetName(i), rows.GetFieldType(i));
+                int count = 0;
+                while (reader.Read())
+                {
+                    object[] values = new object[rows.FieldCount];
+                    rows.GetValues(values);
+                    dataTable.Rows.Add(values);
+                    count++;
+                }
+                return count;
+            }
+        }
+    }
+}
