@@ -2,7 +2,9 @@ using System;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Log;
+using Process;
 using Xunit;
 
 namespace Log.Tests
@@ -38,6 +40,32 @@ namespace Log.Tests
         public void Dispose()
         {
             Run(null, "DROP DATABASE IF EXISTS \"" + Name + "\" WITH (FORCE)");
+        }
+
+        private static int counter;
+
+        public string Unique(string prefix)
+        {
+            return prefix + Interlocked.Increment(ref counter);
+        }
+
+        /// <summary>
+        /// Adds a member with every field Member.Add reads; set changes the member before it is added.
+        /// </summary>
+        public Member NewMember(string firstName, bool man = true, Action<Member> set = null)
+        {
+            Member member = new Member
+            {
+                CardId = Unique("card"), FirstName = firstName, LastName = "Last", FatherName = "Father",
+                BirthDay = new Date(1370, 5, 20), MarriageDate = new Date(), NationalId = Unique("national"),
+                Enabled = true, Gender = new Gender(man), HomePhone = Phone.Parse("021"), Mobile = Phone.Parse("0912"),
+                ExpirationDate = new Date()
+            };
+            if (set != null)
+                set(member);
+            Assert.Null(Member.Add(Database, member));
+            Assert.NotEqual(0, member.MemberId);
+            return member;
         }
 
         public Salon NewSalon(string title)
