@@ -297,3 +297,257 @@ CREATE OR REPLACE FUNCTION GetPlans(memberid integer DEFAULT NULL, planid intege
       AND (GetPlans.planid IS NULL OR p.PlanId = GetPlans.planid)
     ORDER BY p.PlanId;
 $$ LANGUAGE sql;
+
+-- C. Plannings, timetables, registrations, roll call, validity
+CREATE TABLE IF NOT EXISTS Planning (
+    PlanningId serial PRIMARY KEY,
+    SalonId integer NOT NULL REFERENCES Salon,
+    Title text,
+    Validity integer NOT NULL DEFAULT 0,
+    Space integer NOT NULL DEFAULT 0,
+    Percent integer NOT NULL DEFAULT 0,
+    Gender boolean,
+    Cost numeric NOT NULL DEFAULT 0,
+    Max integer NOT NULL DEFAULT 0,
+    CapacitySpace integer NOT NULL DEFAULT 0,
+    Capacity integer NOT NULL DEFAULT 0,
+    Sport text,
+    Coach text,
+    SessionCount integer NOT NULL DEFAULT 0,
+    DayChecker boolean NOT NULL DEFAULT false,
+    Description text,
+    Enabled boolean NOT NULL DEFAULT true,
+    AllocateLock boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE IF NOT EXISTS TimeTable (
+    PlanningId integer NOT NULL REFERENCES Planning ON DELETE CASCADE,
+    Starttime text NOT NULL,
+    Timeout text NOT NULL,
+    Day integer NOT NULL
+);
+
+CREATE SEQUENCE IF NOT EXISTS Register_RegisterId_seq;
+CREATE TABLE IF NOT EXISTS Register (
+    RegisterId numeric PRIMARY KEY DEFAULT nextval('Register_RegisterId_seq'),
+    MemberId integer NOT NULL REFERENCES Member,
+    PlanningId integer NOT NULL REFERENCES Planning,
+    StartDate text,
+    DateOut text,
+    LogDate text,
+    RegisterDate text,
+    ClubDiscount numeric NOT NULL DEFAULT 0,
+    CoachDiscount numeric NOT NULL DEFAULT 0,
+    Discount numeric NOT NULL DEFAULT 0,
+    Cost numeric NOT NULL DEFAULT 0,
+    sessionCount integer NOT NULL DEFAULT 0,
+    Number integer NOT NULL DEFAULT 0
+);
+
+-- A registration is valid on a day inside StartDate..DateOut while it has sessions left, or
+-- always when its planning has no session limit (Validity -1).
+CREATE OR REPLACE FUNCTION RegisterIsValid(r Register, validity integer, day text) RETURNS boolean AS $$
+    SELECT r.StartDate <= day AND day <= r.DateOut AND (r.sessionCount > 0 OR validity = -1);
+$$ LANGUAGE sql STABLE;
+
+CREATE OR REPLACE FUNCTION AddNewPlanning(salonid integer DEFAULT NULL, title text DEFAULT NULL, validity integer DEFAULT 0,
+    space integer DEFAULT 0, percent integer DEFAULT 0, gender boolean DEFAULT NULL, cost numeric DEFAULT 0,
+    max integer DEFAULT 0, capacityspace integer DEFAULT 0, capacity integer DEFAULT 0, sport text DEFAULT NULL,
+    coach text DEFAULT NULL, sessioncount integer DEFAULT 0, daychecker boolean DEFAULT false,
+    description text DEFAULT NULL, enabled boolean DEFAULT true, allocatelock boolean DEFAULT false)
+RETURNS TABLE ("PlanningId" numeric) AS $$
+    INSERT INTO Planning (SalonId, Title, Validity, Space, Percent, Gender, Cost, Max, CapacitySpace, Capacity, Sport,
+        Coach, SessionCount, DayChecker, Description, Enabled, AllocateLock)
+    VALUES (salonid, title, validity, space, percent, gender, cost, max, capacityspace, capacity, sport,
+        coach, sessioncount, daychecker, description, enabled, allocatelock)
+    RETURNING PlanningId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditPlanning(planningid integer DEFAULT NULL, salonid integer DEFAULT NULL,
+    title text DEFAULT NULL, validity integer DEFAULT 0, space integer DEFAULT 0, percent integer DEFAULT 0,
+    gender boolean DEFAULT NULL, cost numeric DEFAULT 0, max integer DEFAULT 0, capacityspace integer DEFAULT 0,
+    capacity integer DEFAULT 0, sport text DEFAULT NULL, coach text DEFAULT NULL, sessioncount integer DEFAULT 0,
+    daychecker boolean DEFAULT false, description text DEFAULT NULL, enabled boolean DEFAULT true,
+    allocatelock boolean DEFAULT false) RETURNS void AS $$
+    UPDATE Planning SET SalonId = EditPlanning.salonid, Title = EditPlanning.title, Validity = EditPlanning.validity,
+        Space = EditPlanning.space, Percent = EditPlanning.percent, Gender = EditPlanning.gender,
+        Cost = EditPlanning.cost, Max = EditPlanning.max, CapacitySpace = EditPlanning.capacityspace,
+        Capacity = EditPlanning.capacity, Sport = EditPlanning.sport, Coach = EditPlanning.coach,
+        SessionCount = EditPlanning.sessioncount, DayChecker = EditPlanning.daychecker,
+        Description = EditPlanning.description, Enabled = EditPlanning.enabled, AllocateLock = EditPlanning.allocatelock
+    WHERE PlanningId = EditPlanning.planningid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeletePlanning(planningid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Planning WHERE PlanningId = DeletePlanning.planningid;
+$$ LANGUAGE sql;
+
+-- A planning for both genders (Gender NULL) shows under either.
+CREATE OR REPLACE FUNCTION GetPlanning(planningid integer DEFAULT NULL, gender boolean DEFAULT NULL,
+    sport text DEFAULT NULL, salonid integer DEFAULT NULL, coach text DEFAULT NULL) RETURNS SETOF Planning AS $$
+    SELECT * FROM Planning p
+    WHERE (GetPlanning.planningid IS NULL OR p.PlanningId = GetPlanning.planningid)
+      AND (GetPlanning.gender IS NULL OR p.Gender IS NULL OR p.Gender = GetPlanning.gender)
+      AND (GetPlanning.sport IS NULL OR strpos(p.Sport, GetPlanning.sport) > 0)
+      AND (GetPlanning.salonid IS NULL OR p.SalonId = GetPlanning.salonid)
+      AND (GetPlanning.coach IS NULL OR strpos(p.Coach, GetPlanning.coach) > 0)
+    ORDER BY p.PlanningId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetSports(gender boolean DEFAULT NULL, salonid integer DEFAULT NULL)
+RETURNS TABLE ("Sport" text) AS $$
+    SELECT DISTINCT p.Sport FROM GetPlanning(gender => GetSports.gender, salonid => GetSports.salonid) p ORDER BY 1;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetCoachs(sport text DEFAULT NULL, gender boolean DEFAULT NULL, salonid integer DEFAULT NULL)
+RETURNS TABLE ("Coach" text) AS $$
+    SELECT DISTINCT p.Coach
+    FROM GetPlanning(sport => GetCoachs.sport, gender => GetCoachs.gender, salonid => GetCoachs.salonid) p ORDER BY 1;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetCapacity(planningid integer DEFAULT NULL, date text DEFAULT NULL)
+RETURNS TABLE ("MemberId" integer, "CardId" text, "FirstName" text, "LastName" text, "RegisterId" numeric,
+    "StartDate" text, "DateOut" text, "sessionCount" integer) AS $$
+    SELECT m.MemberId, m.CardId, m.FirstName, m.LastName, r.RegisterId, r.StartDate, r.DateOut, r.sessionCount
+    FROM Register r JOIN Planning p ON p.PlanningId = r.PlanningId JOIN Member m ON m.MemberId = r.MemberId
+    WHERE r.PlanningId = GetCapacity.planningid AND RegisterIsValid(r, p.Validity, GetCapacity.date)
+    ORDER BY r.RegisterId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewTimeTable(starttime text DEFAULT NULL, timeout text DEFAULT NULL, day integer DEFAULT NULL,
+    planningid integer DEFAULT NULL) RETURNS void AS $$
+    INSERT INTO TimeTable (Starttime, Timeout, Day, PlanningId) VALUES (starttime, timeout, day, planningid);
+$$ LANGUAGE sql;
+
+-- With all four parameters the one row; with PlanningId alone every row of the planning.
+CREATE OR REPLACE FUNCTION DeleteTimeTable(starttime text DEFAULT NULL, timeout text DEFAULT NULL,
+    day integer DEFAULT NULL, planningid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM TimeTable t
+    WHERE t.PlanningId = DeleteTimeTable.planningid
+      AND (DeleteTimeTable.starttime IS NULL OR t.Starttime = DeleteTimeTable.starttime)
+      AND (DeleteTimeTable.timeout IS NULL OR t.Timeout = DeleteTimeTable.timeout)
+      AND (DeleteTimeTable.day IS NULL OR t.Day = DeleteTimeTable.day);
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetTimeTableByPlanning(planningid integer DEFAULT NULL) RETURNS SETOF TimeTable AS $$
+    SELECT * FROM TimeTable t WHERE t.PlanningId = GetTimeTableByPlanning.planningid ORDER BY t.Day, t.Starttime;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION FindTimeTableByDateTime(daynumber integer DEFAULT NULL, "time" text DEFAULT NULL,
+    planningid integer DEFAULT NULL) RETURNS SETOF TimeTable AS $$
+    SELECT * FROM TimeTable t
+    WHERE t.PlanningId = FindTimeTableByDateTime.planningid AND t.Day = FindTimeTableByDateTime.daynumber
+      AND t.Starttime <= FindTimeTableByDateTime."time" AND FindTimeTableByDateTime."time" <= t.Timeout;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewRegister(startdate text DEFAULT NULL, dateout text DEFAULT NULL, logdate text DEFAULT NULL,
+    planningid integer DEFAULT NULL, memberid integer DEFAULT NULL, registerdate text DEFAULT NULL,
+    clubdiscount numeric DEFAULT 0, coachdiscount numeric DEFAULT 0, discount numeric DEFAULT 0, cost numeric DEFAULT 0,
+    sessioncount integer DEFAULT 0, number integer DEFAULT 0) RETURNS TABLE ("RegisterId" numeric) AS $$
+    INSERT INTO Register (StartDate, DateOut, LogDate, PlanningId, MemberId, RegisterDate, ClubDiscount, CoachDiscount,
+        Discount, Cost, sessionCount, Number)
+    VALUES (startdate, dateout, logdate, planningid, memberid, registerdate, clubdiscount, coachdiscount,
+        discount, cost, sessioncount, number)
+    RETURNING RegisterId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditRegister(registerid numeric DEFAULT NULL, registerdate text DEFAULT NULL,
+    startdate text DEFAULT NULL, dateout text DEFAULT NULL, logdate text DEFAULT NULL, sessioncount integer DEFAULT 0,
+    number integer DEFAULT 0, cost numeric DEFAULT 0, clubdiscount numeric DEFAULT 0, coachdiscount numeric DEFAULT 0,
+    discount numeric DEFAULT 0, planningid integer DEFAULT NULL) RETURNS void AS $$
+    UPDATE Register SET RegisterDate = EditRegister.registerdate, StartDate = EditRegister.startdate,
+        DateOut = EditRegister.dateout, LogDate = EditRegister.logdate, sessionCount = EditRegister.sessioncount,
+        Number = EditRegister.number, Cost = EditRegister.cost, ClubDiscount = EditRegister.clubdiscount,
+        CoachDiscount = EditRegister.coachdiscount, Discount = EditRegister.discount,
+        PlanningId = EditRegister.planningid
+    WHERE RegisterId = EditRegister.registerid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteRegister(registerid numeric DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Register WHERE RegisterId = DeleteRegister.registerid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetRegisterById(registerid numeric DEFAULT NULL) RETURNS SETOF Register AS $$
+    SELECT * FROM Register r WHERE r.RegisterId = GetRegisterById.registerid;
+$$ LANGUAGE sql;
+
+-- Registrations with their member and planning, for the screen; Validation is judged on today.
+CREATE OR REPLACE FUNCTION GetRegisters(today text DEFAULT NULL, memberid integer DEFAULT NULL, cardid text DEFAULT NULL,
+    firstname text DEFAULT NULL, lastname text DEFAULT NULL, gender boolean DEFAULT NULL, salonid integer DEFAULT NULL,
+    sport text DEFAULT NULL, coach text DEFAULT NULL, planningid integer DEFAULT NULL,
+    registerdatefrom text DEFAULT NULL, registerdateto text DEFAULT NULL, startdatefrom text DEFAULT NULL,
+    startdateto text DEFAULT NULL, expiredatefrom text DEFAULT NULL, expiredateto text DEFAULT NULL,
+    validation text DEFAULT NULL)
+RETURNS TABLE ("RegisterId" numeric, "MemberId" integer, "CardId" text, "FirstName" text, "LastName" text,
+    "PlanningId" integer, "Title" text, "Sport" text, "Coach" text, "RegisterDate" text, "StartDate" text,
+    "DateOut" text, "Cost" numeric, "Discount" numeric, "Number" integer, "sessionCount" integer, "Validation" text) AS $$
+    SELECT r.RegisterId, m.MemberId, m.CardId, m.FirstName, m.LastName, p.PlanningId, p.Title, p.Sport, p.Coach,
+        r.RegisterDate, r.StartDate, r.DateOut, r.Cost, r.Discount, r.Number, r.sessionCount,
+        CASE WHEN RegisterIsValid(r, p.Validity, GetRegisters.today) THEN 'معتبر' ELSE 'نامعتبر' END
+    FROM Register r JOIN Member m ON m.MemberId = r.MemberId JOIN Planning p ON p.PlanningId = r.PlanningId
+    WHERE (GetRegisters.memberid IS NULL OR m.MemberId = GetRegisters.memberid)
+      AND (GetRegisters.cardid IS NULL OR m.CardId = GetRegisters.cardid)
+      AND (GetRegisters.firstname IS NULL OR strpos(m.FirstName, GetRegisters.firstname) > 0)
+      AND (GetRegisters.lastname IS NULL OR strpos(m.LastName, GetRegisters.lastname) > 0)
+      AND (GetRegisters.gender IS NULL OR m.Gender = GetRegisters.gender)
+      AND (GetRegisters.salonid IS NULL OR p.SalonId = GetRegisters.salonid)
+      AND (GetRegisters.sport IS NULL OR strpos(p.Sport, GetRegisters.sport) > 0)
+      AND (GetRegisters.coach IS NULL OR strpos(p.Coach, GetRegisters.coach) > 0)
+      AND (GetRegisters.planningid IS NULL OR p.PlanningId = GetRegisters.planningid)
+      AND (GetRegisters.registerdatefrom IS NULL OR r.RegisterDate >= GetRegisters.registerdatefrom)
+      AND (GetRegisters.registerdateto IS NULL OR r.RegisterDate <= GetRegisters.registerdateto)
+      AND (GetRegisters.startdatefrom IS NULL OR r.StartDate >= GetRegisters.startdatefrom)
+      AND (GetRegisters.startdateto IS NULL OR r.StartDate <= GetRegisters.startdateto)
+      AND (GetRegisters.expiredatefrom IS NULL OR r.DateOut >= GetRegisters.expiredatefrom)
+      AND (GetRegisters.expiredateto IS NULL OR r.DateOut <= GetRegisters.expiredateto)
+      AND (GetRegisters.validation IS NULL
+           OR RegisterIsValid(r, p.Validity, GetRegisters.today) = (GetRegisters.validation = 'معتبر'))
+    ORDER BY r.RegisterId;
+$$ LANGUAGE sql;
+
+-- The rows of GetRegisters, over the members who belong to a group.
+CREATE OR REPLACE FUNCTION GetGroupRegisters(today text DEFAULT NULL, cardid text DEFAULT NULL,
+    firstname text DEFAULT NULL, lastname text DEFAULT NULL, gender boolean DEFAULT NULL, salonid integer DEFAULT NULL,
+    sport text DEFAULT NULL, coach text DEFAULT NULL, planningid integer DEFAULT NULL,
+    registerdatefrom text DEFAULT NULL, registerdateto text DEFAULT NULL, startdatefrom text DEFAULT NULL,
+    startdateto text DEFAULT NULL, expiredatefrom text DEFAULT NULL, expiredateto text DEFAULT NULL,
+    validation text DEFAULT NULL)
+RETURNS TABLE ("RegisterId" numeric, "MemberId" integer, "CardId" text, "FirstName" text, "LastName" text,
+    "PlanningId" integer, "Title" text, "Sport" text, "Coach" text, "RegisterDate" text, "StartDate" text,
+    "DateOut" text, "Cost" numeric, "Discount" numeric, "Number" integer, "sessionCount" integer, "Validation" text,
+    "GroupID" integer) AS $$
+    SELECT r.*, m.GroupID
+    FROM GetRegisters(GetGroupRegisters.today, NULL, GetGroupRegisters.cardid, GetGroupRegisters.firstname,
+        GetGroupRegisters.lastname, GetGroupRegisters.gender, GetGroupRegisters.salonid, GetGroupRegisters.sport,
+        GetGroupRegisters.coach, GetGroupRegisters.planningid, GetGroupRegisters.registerdatefrom,
+        GetGroupRegisters.registerdateto, GetGroupRegisters.startdatefrom, GetGroupRegisters.startdateto,
+        GetGroupRegisters.expiredatefrom, GetGroupRegisters.expiredateto, GetGroupRegisters.validation) r
+    JOIN Member m ON m.MemberId = r."MemberId"
+    WHERE m.GroupID IS NOT NULL;
+$$ LANGUAGE sql;
+
+-- Registrations running out: not ended before StartDate, and either ending by DateOut or, where
+-- the planning has a session limit, with at most SessionCount sessions left.
+CREATE OR REPLACE FUNCTION GetExpireRegister(sessioncount integer DEFAULT NULL, startdate text DEFAULT NULL,
+    dateout text DEFAULT NULL) RETURNS SETOF Register AS $$
+    SELECT r.* FROM Register r JOIN Planning p ON p.PlanningId = r.PlanningId
+    WHERE r.DateOut >= GetExpireRegister.startdate
+      AND (r.DateOut <= GetExpireRegister.dateout
+           OR (p.Validity <> -1 AND r.sessionCount <= GetExpireRegister.sessioncount))
+    ORDER BY r.RegisterId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetValidationRegisters(date text DEFAULT NULL, cardid text DEFAULT NULL,
+    salonid integer DEFAULT NULL)
+RETURNS TABLE ("RegisterId" numeric, "MemberId" integer, "CardId" text, "FirstName" text, "LastName" text,
+    "PlanningId" integer, "Title" text, "Sport" text, "Coach" text, "RegisterDate" text, "StartDate" text,
+    "DateOut" text, "Cost" numeric, "Discount" numeric, "Number" integer, "sessionCount" integer, "Validation" text) AS $$
+    SELECT * FROM GetRegisters(today => GetValidationRegisters.date, cardid => GetValidationRegisters.cardid,
+        salonid => GetValidationRegisters.salonid, validation => 'معتبر');
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION MemberIsValid(memberid integer DEFAULT NULL, date text DEFAULT NULL)
+RETURNS TABLE ("Validation" integer) AS $$
+    SELECT count(*)::int FROM Register r JOIN Planning p ON p.PlanningId = r.PlanningId
+    WHERE r.MemberId = MemberIsValid.memberid AND RegisterIsValid(r, p.Validity, MemberIsValid.date);
+$$ LANGUAGE sql;

@@ -631,9 +631,9 @@ namespace Log
 				parameter.Add(new SqlParameter("@PlanningId", Planning.PlanningId));
 				CommandResult Exe = Database.Execute("GetTimeTableByPlanning", CommandType.StoredProcedure, true, parameter);
 
+				TimeTables = new TimeTable[0];
 				if (Exe != null && Exe.Exception == null && Exe.DataTable != null && Exe.DataTable.Rows.Count > 0)
 				{
-					TimeTables = new TimeTable[0];
 					for (int i = 0; i < Exe.DataTable.Rows.Count; i++)
 					{
 						TimeTable TimeTable = new TimeTable();

@@ -68,6 +68,41 @@ namespace Log.Tests
             return member;
         }
 
+        /// <summary>
+        /// Today moved by the given number of days.
+        /// </summary>
+        public static Date Day(int offset)
+        {
+            Date day = Date.Now();
+            day.Increment(offset);
+            return day;
+        }
+
+        public Planning NewPlanning(Salon salon, string sport = "Sport", string coach = "Coach", bool? gender = null, int validity = 0, int max = 3)
+        {
+            Planning planning = new Planning
+            {
+                Title = Unique("Planning"), Sport = sport, Coach = coach, Gender = new Gender(gender), Validity = validity,
+                Max = max, Cost = 100, Enabled = true
+            };
+            Assert.Null(Planning.Add(Database, planning, salon));
+            return planning;
+        }
+
+        /// <summary>
+        /// A registration from today + from to today + to, registered on its first day.
+        /// </summary>
+        public Register NewRegister(Member member, Planning planning, int from, int to, int sessions = 10, decimal cost = 100, decimal discount = 0)
+        {
+            Register register = new Register
+            {
+                RegisterDate = Day(from), StartDate = Day(from), DateOut = Day(to), LogDate = Day(from), SessionCount = sessions,
+                Number = sessions, Cost = cost, Discount = discount
+            };
+            Assert.Null(Register.Add(Database, register, planning, member));
+            return register;
+        }
+
         public Salon NewSalon(string title)
         {
             Assert.Null(Salon.Add(Database, new Salon { Title = title }));
