@@ -334,9 +334,7 @@ namespace Log
         public static Rollcall GetType(Database Database, Member Member, Salon Salon, Date Date, ref Register Register)
         {
             List<SqlParameter> List = new List<SqlParameter>();
-            // The date sent is always the current date from Process.Date.Now, whatever Date
-            // argument is given.
-            List.Add(new SqlParameter("@Date", Process.Date.Now().ToString()));
+            List.Add(new SqlParameter("@Date", Date.ToString()));
             if (Member != null)
                 List.Add(new SqlParameter("@MemberId", Member.MemberId));
 

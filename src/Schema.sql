@@ -551,3 +551,119 @@ RETURNS TABLE ("Validation" integer) AS $$
     SELECT count(*)::int FROM Register r JOIN Planning p ON p.PlanningId = r.PlanningId
     WHERE r.MemberId = MemberIsValid.memberid AND RegisterIsValid(r, p.Validity, MemberIsValid.date);
 $$ LANGUAGE sql;
+
+CREATE TABLE IF NOT EXISTS RollCall (
+    RegisterId numeric NOT NULL REFERENCES Register ON DELETE CASCADE,
+    Date text NOT NULL,
+    LoginTime text NOT NULL,
+    LogoutTime text NOT NULL DEFAULT '00:00:00'
+);
+
+-- Each roll call uses one session of its registration (not below zero).
+CREATE OR REPLACE FUNCTION AddNewRollCall(registerid numeric DEFAULT NULL, date text DEFAULT NULL,
+    logintime text DEFAULT NULL, logouttime text DEFAULT '00:00:00') RETURNS void AS $$
+    INSERT INTO RollCall (RegisterId, Date, LoginTime, LogoutTime) VALUES (registerid, date, logintime, logouttime);
+    UPDATE Register SET sessionCount = greatest(sessionCount - 1, 0) WHERE RegisterId = AddNewRollCall.registerid;
+$$ LANGUAGE sql;
+
+-- The member leaves: the roll call with this date and login time gets its logout time.
+CREATE OR REPLACE FUNCTION EditRollCall(registerid numeric DEFAULT NULL, date text DEFAULT NULL,
+    logintime text DEFAULT NULL, logouttime text DEFAULT NULL) RETURNS void AS $$
+    UPDATE RollCall SET LogoutTime = EditRollCall.logouttime
+    WHERE RegisterId = EditRollCall.registerid AND Date = EditRollCall.date AND LoginTime = EditRollCall.logintime;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditRollCall2(registerid numeric DEFAULT NULL, olddate text DEFAULT NULL,
+    oldlogintime text DEFAULT NULL, oldlogouttime text DEFAULT NULL, newdate text DEFAULT NULL,
+    newlogintime text DEFAULT NULL, newlogouttime text DEFAULT NULL) RETURNS void AS $$
+    UPDATE RollCall SET Date = EditRollCall2.newdate, LoginTime = EditRollCall2.newlogintime,
+        LogoutTime = EditRollCall2.newlogouttime
+    WHERE RegisterId = EditRollCall2.registerid AND Date = EditRollCall2.olddate
+      AND LoginTime = EditRollCall2.oldlogintime AND LogoutTime = EditRollCall2.oldlogouttime;
+$$ LANGUAGE sql;
+
+-- The registration gets back the session of each roll call removed.
+CREATE OR REPLACE FUNCTION DeleteRollCall(registerid numeric DEFAULT NULL, date text DEFAULT NULL,
+    logintime text DEFAULT NULL, logouttime text DEFAULT NULL) RETURNS void AS $$
+    WITH removed AS (
+        DELETE FROM RollCall
+        WHERE RegisterId = DeleteRollCall.registerid AND Date = DeleteRollCall.date
+          AND LoginTime = DeleteRollCall.logintime AND LogoutTime = DeleteRollCall.logouttime
+        RETURNING 1)
+    UPDATE Register SET sessionCount = sessionCount + (SELECT count(*) FROM removed)
+    WHERE RegisterId = DeleteRollCall.registerid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetListOfRollCall(registerid numeric DEFAULT NULL, salonid integer DEFAULT NULL,
+    date text DEFAULT NULL)
+RETURNS TABLE ("RegisterID" numeric, "Date" text, "LoginTime" text, "LogoutTime" text) AS $$
+    SELECT c.RegisterId, c.Date, c.LoginTime, c.LogoutTime
+    FROM RollCall c JOIN Register r ON r.RegisterId = c.RegisterId JOIN Planning p ON p.PlanningId = r.PlanningId
+    WHERE (GetListOfRollCall.registerid IS NULL OR c.RegisterId = GetListOfRollCall.registerid)
+      AND (GetListOfRollCall.salonid IS NULL OR p.SalonId = GetListOfRollCall.salonid)
+      AND (GetListOfRollCall.date IS NULL OR c.Date = GetListOfRollCall.date)
+    ORDER BY c.Date, c.LoginTime;
+$$ LANGUAGE sql;
+
+-- Who is inside: the roll calls of the day still open.
+CREATE OR REPLACE FUNCTION GetLoginRollCalls(date text DEFAULT NULL)
+RETURNS TABLE ("RegisterID" numeric, "Date" text, "LoginTime" text, "LogoutTime" text) AS $$
+    SELECT c.RegisterId, c.Date, c.LoginTime, c.LogoutTime FROM RollCall c
+    WHERE (GetLoginRollCalls.date IS NULL OR c.Date = GetLoginRollCalls.date) AND c.LogoutTime = '00:00:00'
+    ORDER BY c.Date, c.LoginTime;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetRegistersLastRollCall(salonid integer DEFAULT NULL, memberid integer DEFAULT NULL,
+    date text DEFAULT NULL) RETURNS TABLE ("RegisterID" numeric) AS $$
+    SELECT c.RegisterId
+    FROM RollCall c JOIN Register r ON r.RegisterId = c.RegisterId JOIN Planning p ON p.PlanningId = r.PlanningId
+    WHERE r.MemberId = GetRegistersLastRollCall.memberid AND c.Date = GetRegistersLastRollCall.date
+      AND (GetRegistersLastRollCall.salonid IS NULL OR p.SalonId = GetRegistersLastRollCall.salonid)
+    ORDER BY c.LoginTime DESC;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLastRollCall(registerid numeric DEFAULT NULL, memberid integer DEFAULT NULL,
+    date text DEFAULT NULL) RETURNS TABLE ("Date" text, "LoginTime" text, "LogoutTime" text) AS $$
+    SELECT c.Date, c.LoginTime, c.LogoutTime FROM RollCall c JOIN Register r ON r.RegisterId = c.RegisterId
+    WHERE c.Date = GetLastRollCall.date
+      AND (GetLastRollCall.registerid IS NULL OR c.RegisterId = GetLastRollCall.registerid)
+      AND (GetLastRollCall.memberid IS NULL OR r.MemberId = GetLastRollCall.memberid)
+    ORDER BY c.LoginTime DESC LIMIT 1;
+$$ LANGUAGE sql;
+
+-- The open roll call of the member on the day: one row while the member is inside, none otherwise.
+CREATE OR REPLACE FUNCTION GetRollCallType(date text DEFAULT NULL, memberid integer DEFAULT NULL,
+    salonid integer DEFAULT NULL)
+RETURNS TABLE ("Date" text, "loginTime" text, "LogoutTime" text, "RegisterId" numeric) AS $$
+    SELECT c.Date, c.LoginTime, c.LogoutTime, c.RegisterId
+    FROM RollCall c JOIN Register r ON r.RegisterId = c.RegisterId JOIN Planning p ON p.PlanningId = r.PlanningId
+    WHERE c.Date = GetRollCallType.date AND c.LogoutTime = '00:00:00'
+      AND (GetRollCallType.memberid IS NULL OR r.MemberId = GetRollCallType.memberid)
+      AND (GetRollCallType.salonid IS NULL OR p.SalonId = GetRollCallType.salonid)
+    ORDER BY c.LoginTime DESC LIMIT 1;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetRollCalls(registerid numeric DEFAULT NULL, salonid integer DEFAULT NULL,
+    startdate text DEFAULT NULL, dateout text DEFAULT NULL, sport text DEFAULT NULL, coach text DEFAULT NULL,
+    planningid integer DEFAULT NULL, gender boolean DEFAULT NULL, cardid text DEFAULT NULL,
+    firstname text DEFAULT NULL, lastname text DEFAULT NULL)
+RETURNS TABLE ("RegisterId" numeric, "Date" text, "LoginTime" text, "LogoutTime" text, "MemberId" integer,
+    "CardId" text, "FirstName" text, "LastName" text, "PlanningId" integer, "Title" text, "Sport" text,
+    "Coach" text) AS $$
+    SELECT c.RegisterId, c.Date, c.LoginTime, c.LogoutTime, m.MemberId, m.CardId, m.FirstName, m.LastName,
+        p.PlanningId, p.Title, p.Sport, p.Coach
+    FROM RollCall c JOIN Register r ON r.RegisterId = c.RegisterId JOIN Planning p ON p.PlanningId = r.PlanningId
+        JOIN Member m ON m.MemberId = r.MemberId
+    WHERE (GetRollCalls.registerid IS NULL OR c.RegisterId = GetRollCalls.registerid)
+      AND (GetRollCalls.salonid IS NULL OR p.SalonId = GetRollCalls.salonid)
+      AND (GetRollCalls.startdate IS NULL OR c.Date >= GetRollCalls.startdate)
+      AND (GetRollCalls.dateout IS NULL OR c.Date <= GetRollCalls.dateout)
+      AND (GetRollCalls.sport IS NULL OR strpos(p.Sport, GetRollCalls.sport) > 0)
+      AND (GetRollCalls.coach IS NULL OR strpos(p.Coach, GetRollCalls.coach) > 0)
+      AND (GetRollCalls.planningid IS NULL OR p.PlanningId = GetRollCalls.planningid)
+      AND (GetRollCalls.gender IS NULL OR m.Gender = GetRollCalls.gender)
+      AND (GetRollCalls.cardid IS NULL OR m.CardId = GetRollCalls.cardid)
+      AND (GetRollCalls.firstname IS NULL OR strpos(m.FirstName, GetRollCalls.firstname) > 0)
+      AND (GetRollCalls.lastname IS NULL OR strpos(m.LastName, GetRollCalls.lastname) > 0)
+    ORDER BY c.Date, c.LoginTime;
+$$ LANGUAGE sql;
