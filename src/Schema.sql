@@ -667,3 +667,239 @@ RETURNS TABLE ("RegisterId" numeric, "Date" text, "LoginTime" text, "LogoutTime"
       AND (GetRollCalls.lastname IS NULL OR strpos(m.LastName, GetRollCalls.lastname) > 0)
     ORDER BY c.Date, c.LoginTime;
 $$ LANGUAGE sql;
+
+-- D. Accounts, shop and expenses
+CREATE TABLE IF NOT EXISTS Account (
+    AccountId serial PRIMARY KEY,
+    Title text
+);
+
+CREATE TABLE IF NOT EXISTS Category (
+    CategoryId serial PRIMARY KEY,
+    Title text
+);
+
+CREATE TABLE IF NOT EXISTS Unit (
+    UnitId serial PRIMARY KEY,
+    Title text
+);
+
+CREATE TABLE IF NOT EXISTS Product (
+    ProductId serial PRIMARY KEY,
+    CategoryId integer NOT NULL REFERENCES Category,
+    UnitId integer NOT NULL REFERENCES Unit,
+    Name text,
+    Price numeric NOT NULL DEFAULT 0,
+    Description text
+);
+
+CREATE SEQUENCE IF NOT EXISTS Sale_SaleId_seq;
+CREATE TABLE IF NOT EXISTS Sale (
+    SaleId numeric PRIMARY KEY DEFAULT nextval('Sale_SaleId_seq'),
+    MemberId integer NOT NULL REFERENCES Member,
+    Date text,
+    Time text,
+    Cost numeric NOT NULL DEFAULT 0,
+    Discount numeric NOT NULL DEFAULT 0
+);
+
+CREATE SEQUENCE IF NOT EXISTS SaleLineItem_SaleLineItemId_seq;
+CREATE TABLE IF NOT EXISTS SaleLineItem (
+    SaleLineItemId numeric PRIMARY KEY DEFAULT nextval('SaleLineItem_SaleLineItemId_seq'),
+    SaleId numeric NOT NULL REFERENCES Sale ON DELETE CASCADE,
+    ProductId integer NOT NULL REFERENCES Product,
+    Count integer NOT NULL DEFAULT 0,
+    Cost numeric NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS CostCenter (
+    CostCenterId serial PRIMARY KEY,
+    Title text
+);
+
+CREATE TABLE IF NOT EXISTS Cost (
+    CostId serial PRIMARY KEY,
+    CostCenterId integer NOT NULL REFERENCES CostCenter,
+    AccountId integer NOT NULL REFERENCES Account,
+    Date text,
+    Cost numeric NOT NULL DEFAULT 0,
+    Description text
+);
+
+CREATE OR REPLACE FUNCTION AddNewAccount(title text DEFAULT NULL) RETURNS TABLE ("AccountId" numeric) AS $$
+    INSERT INTO Account (Title) VALUES (title) RETURNING AccountId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditAccount(title text DEFAULT NULL, accountid integer DEFAULT NULL) RETURNS void AS $$
+    UPDATE Account SET Title = EditAccount.title WHERE AccountId = EditAccount.accountid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteAccount(accountid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Account WHERE AccountId = DeleteAccount.accountid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetAccounts(accountid integer DEFAULT NULL) RETURNS SETOF Account AS $$
+    SELECT * FROM Account a WHERE GetAccounts.accountid IS NULL OR a.AccountId = GetAccounts.accountid ORDER BY a.AccountId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewCategory(title text DEFAULT NULL) RETURNS TABLE ("CategoryId" numeric) AS $$
+    INSERT INTO Category (Title) VALUES (title) RETURNING CategoryId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditCategory(title text DEFAULT NULL, categoryid integer DEFAULT NULL) RETURNS void AS $$
+    UPDATE Category SET Title = EditCategory.title WHERE CategoryId = EditCategory.categoryid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteCategory(categoryid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Category WHERE CategoryId = DeleteCategory.categoryid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetCategories(categoryid integer DEFAULT NULL) RETURNS SETOF Category AS $$
+    SELECT * FROM Category c WHERE GetCategories.categoryid IS NULL OR c.CategoryId = GetCategories.categoryid
+    ORDER BY c.CategoryId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewUnit(title text DEFAULT NULL) RETURNS TABLE ("UnitId" numeric) AS $$
+    INSERT INTO Unit (Title) VALUES (title) RETURNING UnitId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditUnit(title text DEFAULT NULL, unitid integer DEFAULT NULL) RETURNS void AS $$
+    UPDATE Unit SET Title = EditUnit.title WHERE UnitId = EditUnit.unitid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteUnit(unitid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Unit WHERE UnitId = DeleteUnit.unitid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetUnits(unitid integer DEFAULT NULL) RETURNS SETOF Unit AS $$
+    SELECT * FROM Unit u WHERE GetUnits.unitid IS NULL OR u.UnitId = GetUnits.unitid ORDER BY u.UnitId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewProduct(categoryid integer DEFAULT NULL, unitid integer DEFAULT NULL,
+    name text DEFAULT NULL, price numeric DEFAULT 0, description text DEFAULT NULL)
+RETURNS TABLE ("ProductId" numeric) AS $$
+    INSERT INTO Product (CategoryId, UnitId, Name, Price, Description) VALUES (categoryid, unitid, name, price, description)
+    RETURNING ProductId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditProduct(productid integer DEFAULT NULL, categoryid integer DEFAULT NULL,
+    unitid integer DEFAULT NULL, name text DEFAULT NULL, price numeric DEFAULT 0, description text DEFAULT NULL)
+RETURNS void AS $$
+    UPDATE Product SET CategoryId = EditProduct.categoryid, UnitId = EditProduct.unitid, Name = EditProduct.name,
+        Price = EditProduct.price, Description = EditProduct.description
+    WHERE ProductId = EditProduct.productid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteProduct(productid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Product WHERE ProductId = DeleteProduct.productid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetProducts(productid integer DEFAULT NULL, name text DEFAULT NULL,
+    categoryid integer DEFAULT NULL, unitid integer DEFAULT NULL, keyword text DEFAULT NULL)
+RETURNS TABLE ("ProductId" integer, "CategoryId" integer, "UnitId" integer, "Name" text, "Price" numeric,
+    "Description" text, "CategoryTitle" text, "UnitTitle" text) AS $$
+    SELECT p.ProductId, p.CategoryId, p.UnitId, p.Name, p.Price, p.Description, c.Title, u.Title
+    FROM Product p JOIN Category c ON c.CategoryId = p.CategoryId JOIN Unit u ON u.UnitId = p.UnitId
+    WHERE (GetProducts.productid IS NULL OR p.ProductId = GetProducts.productid)
+      AND (GetProducts.name IS NULL OR strpos(p.Name, GetProducts.name) > 0)
+      AND (GetProducts.categoryid IS NULL OR p.CategoryId = GetProducts.categoryid)
+      AND (GetProducts.unitid IS NULL OR p.UnitId = GetProducts.unitid)
+      AND (GetProducts.keyword IS NULL OR strpos(p.Name, GetProducts.keyword) > 0
+           OR strpos(p.Description, GetProducts.keyword) > 0)
+    ORDER BY p.ProductId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewSale(date text DEFAULT NULL, "time" text DEFAULT NULL, cost numeric DEFAULT 0,
+    discount numeric DEFAULT 0, memberid integer DEFAULT NULL) RETURNS TABLE ("SaleId" numeric) AS $$
+    INSERT INTO Sale (Date, Time, Cost, Discount, MemberId)
+    VALUES (AddNewSale.date, AddNewSale."time", AddNewSale.cost, AddNewSale.discount, AddNewSale.memberid)
+    RETURNING SaleId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteSale(saleid numeric DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Sale WHERE SaleId = DeleteSale.saleid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetSales(saleid numeric DEFAULT NULL, memberid numeric DEFAULT NULL,
+    gender boolean DEFAULT NULL, cardid text DEFAULT NULL, firstname text DEFAULT NULL, lastname text DEFAULT NULL,
+    startdate text DEFAULT NULL, dateout text DEFAULT NULL)
+RETURNS TABLE ("SaleId" numeric, "MemberId" integer, "Date" text, "Time" text, "Cost" numeric, "Discount" numeric,
+    "CardId" text, "FirstName" text, "LastName" text) AS $$
+    SELECT s.SaleId, s.MemberId, s.Date, s.Time, s.Cost, s.Discount, m.CardId, m.FirstName, m.LastName
+    FROM Sale s JOIN Member m ON m.MemberId = s.MemberId
+    WHERE (GetSales.saleid IS NULL OR s.SaleId = GetSales.saleid)
+      AND (GetSales.memberid IS NULL OR s.MemberId = GetSales.memberid)
+      AND (GetSales.gender IS NULL OR m.Gender = GetSales.gender)
+      AND (GetSales.cardid IS NULL OR m.CardId = GetSales.cardid)
+      AND (GetSales.firstname IS NULL OR strpos(m.FirstName, GetSales.firstname) > 0)
+      AND (GetSales.lastname IS NULL OR strpos(m.LastName, GetSales.lastname) > 0)
+      AND (GetSales.startdate IS NULL OR s.Date >= GetSales.startdate)
+      AND (GetSales.dateout IS NULL OR s.Date <= GetSales.dateout)
+    ORDER BY s.SaleId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewSaleLineItem(saleid numeric DEFAULT NULL, productid integer DEFAULT NULL,
+    count integer DEFAULT 0, cost numeric DEFAULT 0) RETURNS TABLE ("SaleLineItemId" numeric) AS $$
+    INSERT INTO SaleLineItem (SaleId, ProductId, Count, Cost)
+    VALUES (AddNewSaleLineItem.saleid, AddNewSaleLineItem.productid, AddNewSaleLineItem.count, AddNewSaleLineItem.cost)
+    RETURNING SaleLineItemId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetSaleLineItems(saleid numeric DEFAULT NULL, salelineitemid numeric DEFAULT NULL)
+RETURNS SETOF SaleLineItem AS $$
+    SELECT * FROM SaleLineItem i
+    WHERE (GetSaleLineItems.saleid IS NULL OR i.SaleId = GetSaleLineItems.saleid)
+      AND (GetSaleLineItems.salelineitemid IS NULL OR i.SaleLineItemId = GetSaleLineItems.salelineitemid)
+    ORDER BY i.SaleLineItemId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewCostCenter(title text DEFAULT NULL) RETURNS TABLE ("CostCenterId" numeric) AS $$
+    INSERT INTO CostCenter (Title) VALUES (title) RETURNING CostCenterId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditCostCenter(title text DEFAULT NULL, costcenterid integer DEFAULT NULL) RETURNS void AS $$
+    UPDATE CostCenter SET Title = EditCostCenter.title WHERE CostCenterId = EditCostCenter.costcenterid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteCostCenter(costcenterid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM CostCenter WHERE CostCenterId = DeleteCostCenter.costcenterid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetCostCenters(costcenterid integer DEFAULT NULL) RETURNS SETOF CostCenter AS $$
+    SELECT * FROM CostCenter c WHERE GetCostCenters.costcenterid IS NULL OR c.CostCenterId = GetCostCenters.costcenterid
+    ORDER BY c.CostCenterId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewCost(costcenterid integer DEFAULT NULL, accountid integer DEFAULT NULL,
+    date text DEFAULT NULL, cost numeric DEFAULT 0, description text DEFAULT NULL) RETURNS TABLE ("CostId" numeric) AS $$
+    INSERT INTO Cost (CostCenterId, AccountId, Date, Cost, Description)
+    VALUES (AddNewCost.costcenterid, AddNewCost.accountid, AddNewCost.date, AddNewCost.cost, AddNewCost.description)
+    RETURNING CostId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditCost(costid integer DEFAULT NULL, costcenterid integer DEFAULT NULL,
+    accountid integer DEFAULT NULL, date text DEFAULT NULL, cost numeric DEFAULT 0, description text DEFAULT NULL)
+RETURNS void AS $$
+    UPDATE Cost SET CostCenterId = EditCost.costcenterid, AccountId = EditCost.accountid, Date = EditCost.date,
+        Cost = EditCost.cost, Description = EditCost.description
+    WHERE CostId = EditCost.costid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteCost(costid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Cost WHERE CostId = DeleteCost.costid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetCosts(costid integer DEFAULT NULL, startdate text DEFAULT NULL, dateout text DEFAULT NULL,
+    accountid integer DEFAULT NULL, costcenterid integer DEFAULT NULL, keyword text DEFAULT NULL)
+RETURNS TABLE ("CostId" integer, "CostCenterId" integer, "AccountId" integer, "Date" text, "Cost" numeric,
+    "Description" text, "CostCenterTitle" text, "AccountTitle" text) AS $$
+    SELECT c.CostId, c.CostCenterId, c.AccountId, c.Date, c.Cost, c.Description, cc.Title, a.Title
+    FROM Cost c JOIN CostCenter cc ON cc.CostCenterId = c.CostCenterId JOIN Account a ON a.AccountId = c.AccountId
+    WHERE (GetCosts.costid IS NULL OR c.CostId = GetCosts.costid)
+      AND (GetCosts.startdate IS NULL OR c.Date >= GetCosts.startdate)
+      AND (GetCosts.dateout IS NULL OR c.Date <= GetCosts.dateout)
+      AND (GetCosts.accountid IS NULL OR c.AccountId = GetCosts.accountid)
+      AND (GetCosts.costcenterid IS NULL OR c.CostCenterId = GetCosts.costcenterid)
+      AND (GetCosts.keyword IS NULL OR strpos(c.Description, GetCosts.keyword) > 0)
+    ORDER BY c.CostId;
+$$ LANGUAGE sql;

@@ -103,6 +103,13 @@ namespace Log.Tests
             return register;
         }
 
+        public Account NewAccount(string title)
+        {
+            Account account = new Account { Title = title };
+            Assert.Null(Account.Add(Database, account));
+            return account;
+        }
+
         public Salon NewSalon(string title)
         {
             Assert.Null(Salon.Add(Database, new Salon { Title = title }));
