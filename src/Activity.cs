@@ -92,12 +92,10 @@ namespace Log
             if (User != null) ParameterList.Add(new SqlParameter("@UserName", User.UserName));
             ParameterList.Add(new SqlParameter("@TableName", TableName));
             if (RecordID != 0) ParameterList.Add(new SqlParameter("@RecordID", RecordID));
-            // DateFrom and DateTo both use the name "@Date", and TimeFrom and TimeTo both use
-            // "@Time", so giving both ends of a range sends a repeated parameter name.
-            if (DateFrom != null) ParameterList.Add(new SqlParameter("@Date", DateFrom.ToString()));
-            if (DateTo != null) ParameterList.Add(new SqlParameter("@Date", DateTo.ToString()));
-            if (TimeFrom != null) ParameterList.Add(new SqlParameter("@Time", TimeFrom.ToString()));
-            if (TimeTo != null) ParameterList.Add(new SqlParameter("@Time", TimeTo.ToString()));
+            if (DateFrom != null) ParameterList.Add(new SqlParameter("@DateFrom", DateFrom.ToString()));
+            if (DateTo != null) ParameterList.Add(new SqlParameter("@DateTo", DateTo.ToString()));
+            if (TimeFrom != null) ParameterList.Add(new SqlParameter("@TimeFrom", TimeFrom.ToString()));
+            if (TimeTo != null) ParameterList.Add(new SqlParameter("@TimeTo", TimeTo.ToString()));
             CommandResult Result = Database.Execute("GetActivities", System.Data.CommandType.StoredProcedure, true, ParameterList);
             return Result != null && Result.Exception == null ? Result.DataTable : null;
         }

@@ -903,3 +903,174 @@ RETURNS TABLE ("CostId" integer, "CostCenterId" integer, "AccountId" integer, "D
       AND (GetCosts.keyword IS NULL OR strpos(c.Description, GetCosts.keyword) > 0)
     ORDER BY c.CostId;
 $$ LANGUAGE sql;
+
+-- G. Users, activity log, messages
+CREATE TABLE IF NOT EXISTS Users (
+    UserName text PRIMARY KEY,
+    Password text,
+    Type integer NOT NULL DEFAULT 2,
+    FirstName text,
+    LastName text,
+    Email text,
+    HomePhone text,
+    Mobile text,
+    Permissions text NOT NULL DEFAULT ''
+);
+
+CREATE TABLE IF NOT EXISTS Activity (
+    ActivityId serial PRIMARY KEY,
+    UserName text NOT NULL REFERENCES Users,
+    TableName text,
+    RecordedID numeric,
+    Details text,
+    Type integer NOT NULL DEFAULT 0,
+    Date text,
+    Time text
+);
+
+CREATE SEQUENCE IF NOT EXISTS Message_MessageId_seq;
+CREATE TABLE IF NOT EXISTS Message (
+    MessageId numeric PRIMARY KEY DEFAULT nextval('Message_MessageId_seq'),
+    Type integer NOT NULL DEFAULT 0,
+    Reference text,
+    ReferenceId integer NOT NULL DEFAULT 0,
+    Value text,
+    DefaultId text,
+    Parameter1 text,
+    Parameter2 text,
+    Parameter3 text,
+    Parameter4 text,
+    Parameter5 text,
+    Parameter6 text,
+    Parameter7 text,
+    Parameter8 text,
+    Mobile text,
+    GenerateDate text,
+    GenerateTime text,
+    ExpireDate text,
+    Expired boolean NOT NULL DEFAULT false,
+    Sent boolean NOT NULL DEFAULT false,
+    SentDate text,
+    SentTime text,
+    SentReferenceId text
+);
+
+CREATE OR REPLACE FUNCTION AddNewUser(username text DEFAULT NULL, password text DEFAULT NULL, type integer DEFAULT 2,
+    firstname text DEFAULT NULL, lastname text DEFAULT NULL, email text DEFAULT NULL, homephone text DEFAULT NULL,
+    mobile text DEFAULT NULL, permissions text DEFAULT '') RETURNS void AS $$
+    INSERT INTO Users (UserName, Password, Type, FirstName, LastName, Email, HomePhone, Mobile, Permissions)
+    VALUES (username, password, type, firstname, lastname, email, homephone, mobile, permissions);
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditUser(username text DEFAULT NULL, password text DEFAULT NULL, firstname text DEFAULT NULL,
+    lastname text DEFAULT NULL, email text DEFAULT NULL, homephone text DEFAULT NULL, mobile text DEFAULT NULL,
+    permissions text DEFAULT '') RETURNS void AS $$
+    UPDATE Users SET Password = EditUser.password, FirstName = EditUser.firstname, LastName = EditUser.lastname,
+        Email = EditUser.email, HomePhone = EditUser.homephone, Mobile = EditUser.mobile,
+        Permissions = EditUser.permissions
+    WHERE UserName = EditUser.username;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteUser(username text DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Users WHERE UserName = DeleteUser.username;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION ChangePassword(username text DEFAULT NULL, password text DEFAULT NULL) RETURNS void AS $$
+    UPDATE Users SET Password = ChangePassword.password WHERE UserName = ChangePassword.username;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetUserByName(username text DEFAULT NULL) RETURNS SETOF Users AS $$
+    SELECT * FROM Users u WHERE u.UserName = GetUserByName.username;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetUsers(username text DEFAULT NULL, firstname text DEFAULT NULL, lastname text DEFAULT NULL)
+RETURNS TABLE ("UserName" text, "Type" integer, "FirstName" text, "LastName" text, "Email" text, "HomePhone" text,
+    "Mobile" text, "Permissions" text) AS $$
+    SELECT u.UserName, u.Type, u.FirstName, u.LastName, u.Email, u.HomePhone, u.Mobile, u.Permissions FROM Users u
+    WHERE (GetUsers.username IS NULL OR strpos(u.UserName, GetUsers.username) > 0)
+      AND (GetUsers.firstname IS NULL OR strpos(u.FirstName, GetUsers.firstname) > 0)
+      AND (GetUsers.lastname IS NULL OR strpos(u.LastName, GetUsers.lastname) > 0)
+    ORDER BY u.UserName;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewActivity(username text DEFAULT NULL, tablename text DEFAULT NULL,
+    recordedid numeric DEFAULT NULL, details text DEFAULT NULL, type integer DEFAULT 0, date text DEFAULT NULL,
+    "time" text DEFAULT NULL) RETURNS void AS $$
+    INSERT INTO Activity (UserName, TableName, RecordedID, Details, Type, Date, Time)
+    VALUES (AddNewActivity.username, AddNewActivity.tablename, AddNewActivity.recordedid, AddNewActivity.details,
+        AddNewActivity.type, AddNewActivity.date, AddNewActivity."time");
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetActivities(username text DEFAULT NULL, tablename text DEFAULT NULL,
+    recordid numeric DEFAULT NULL, datefrom text DEFAULT NULL, dateto text DEFAULT NULL, timefrom text DEFAULT NULL,
+    timeto text DEFAULT NULL) RETURNS SETOF Activity AS $$
+    SELECT * FROM Activity a
+    WHERE (GetActivities.username IS NULL OR a.UserName = GetActivities.username)
+      AND (GetActivities.tablename IS NULL OR strpos(a.TableName, GetActivities.tablename) > 0)
+      AND (GetActivities.recordid IS NULL OR a.RecordedID = GetActivities.recordid)
+      AND (GetActivities.datefrom IS NULL OR a.Date >= GetActivities.datefrom)
+      AND (GetActivities.dateto IS NULL OR a.Date <= GetActivities.dateto)
+      AND (GetActivities.timefrom IS NULL OR a.Time >= GetActivities.timefrom)
+      AND (GetActivities.timeto IS NULL OR a.Time <= GetActivities.timeto)
+    ORDER BY a.ActivityId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewMessage(type integer DEFAULT 0, reference text DEFAULT NULL,
+    referenceid integer DEFAULT 0, value text DEFAULT NULL, defaultid text DEFAULT NULL, parameter1 text DEFAULT NULL,
+    parameter2 text DEFAULT NULL, parameter3 text DEFAULT NULL, parameter4 text DEFAULT NULL,
+    parameter5 text DEFAULT NULL, parameter6 text DEFAULT NULL, parameter7 text DEFAULT NULL,
+    parameter8 text DEFAULT NULL, mobile text DEFAULT NULL, generatedate text DEFAULT NULL,
+    generatetime text DEFAULT NULL, expiredate text DEFAULT NULL, expired boolean DEFAULT false,
+    sent boolean DEFAULT false, sentdate text DEFAULT NULL, senttime text DEFAULT NULL,
+    sentreferenceid text DEFAULT NULL) RETURNS TABLE ("MessageId" numeric) AS $$
+    INSERT INTO Message (Type, Reference, ReferenceId, Value, DefaultId, Parameter1, Parameter2, Parameter3, Parameter4,
+        Parameter5, Parameter6, Parameter7, Parameter8, Mobile, GenerateDate, GenerateTime, ExpireDate, Expired, Sent,
+        SentDate, SentTime, SentReferenceId)
+    VALUES (type, reference, referenceid, value, defaultid, parameter1, parameter2, parameter3, parameter4,
+        parameter5, parameter6, parameter7, parameter8, mobile, generatedate, generatetime, expiredate, expired, sent,
+        sentdate, senttime, sentreferenceid)
+    RETURNING MessageId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditMessage(messageid numeric DEFAULT NULL, type integer DEFAULT 0,
+    reference text DEFAULT NULL, referenceid integer DEFAULT 0, value text DEFAULT NULL, defaultid text DEFAULT NULL,
+    parameter1 text DEFAULT NULL, parameter2 text DEFAULT NULL, parameter3 text DEFAULT NULL,
+    parameter4 text DEFAULT NULL, parameter5 text DEFAULT NULL, parameter6 text DEFAULT NULL,
+    parameter7 text DEFAULT NULL, parameter8 text DEFAULT NULL, mobile text DEFAULT NULL,
+    generatedate text DEFAULT NULL, generatetime text DEFAULT NULL, expiredate text DEFAULT NULL,
+    expired boolean DEFAULT false, sent boolean DEFAULT false, sentdate text DEFAULT NULL, senttime text DEFAULT NULL,
+    sentreferenceid text DEFAULT NULL) RETURNS void AS $$
+    UPDATE Message SET Type = EditMessage.type, Reference = EditMessage.reference,
+        ReferenceId = EditMessage.referenceid, Value = EditMessage.value, DefaultId = EditMessage.defaultid,
+        Parameter1 = EditMessage.parameter1, Parameter2 = EditMessage.parameter2, Parameter3 = EditMessage.parameter3,
+        Parameter4 = EditMessage.parameter4, Parameter5 = EditMessage.parameter5, Parameter6 = EditMessage.parameter6,
+        Parameter7 = EditMessage.parameter7, Parameter8 = EditMessage.parameter8, Mobile = EditMessage.mobile,
+        GenerateDate = EditMessage.generatedate, GenerateTime = EditMessage.generatetime,
+        ExpireDate = EditMessage.expiredate, Expired = EditMessage.expired, Sent = EditMessage.sent,
+        SentDate = EditMessage.sentdate, SentTime = EditMessage.senttime, SentReferenceId = EditMessage.sentreferenceid
+    WHERE MessageId = EditMessage.messageid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteMessage(messageid numeric DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Message WHERE MessageId = DeleteMessage.messageid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetMessages(messageid numeric DEFAULT NULL, reference text DEFAULT NULL,
+    referenceid integer DEFAULT NULL, value text DEFAULT NULL, type integer DEFAULT NULL, expired boolean DEFAULT NULL,
+    generatedatestart text DEFAULT NULL, generatedatefinish text DEFAULT NULL, sentdatestart text DEFAULT NULL,
+    sentdatefinish text DEFAULT NULL, sent boolean DEFAULT NULL, mobile text DEFAULT NULL) RETURNS SETOF Message AS $$
+    SELECT * FROM Message g
+    WHERE (GetMessages.messageid IS NULL OR g.MessageId = GetMessages.messageid)
+      AND (GetMessages.reference IS NULL OR strpos(g.Reference, GetMessages.reference) > 0)
+      AND (GetMessages.referenceid IS NULL OR g.ReferenceId = GetMessages.referenceid)
+      AND (GetMessages.value IS NULL OR strpos(g.Value, GetMessages.value) > 0)
+      AND (GetMessages.type IS NULL OR g.Type = GetMessages.type)
+      AND (GetMessages.expired IS NULL OR g.Expired = GetMessages.expired)
+      AND (GetMessages.generatedatestart IS NULL OR g.GenerateDate >= GetMessages.generatedatestart)
+      AND (GetMessages.generatedatefinish IS NULL OR g.GenerateDate <= GetMessages.generatedatefinish)
+      AND (GetMessages.sentdatestart IS NULL OR g.SentDate >= GetMessages.sentdatestart)
+      AND (GetMessages.sentdatefinish IS NULL OR g.SentDate <= GetMessages.sentdatefinish)
+      AND (GetMessages.sent IS NULL OR g.Sent = GetMessages.sent)
+      AND (GetMessages.mobile IS NULL OR g.Mobile = GetMessages.mobile)
+    ORDER BY g.MessageId;
+$$ LANGUAGE sql;

@@ -103,6 +103,18 @@ namespace Log.Tests
             return register;
         }
 
+        public User NewUser(string firstName, params User.Permission[] permissions)
+        {
+            User user = new User
+            {
+                UserName = Unique("user"), Password = "secret", FirstName = firstName, LastName = "Staff",
+                Email = "staff@example.org", HomePhone = Phone.Parse("021"), Mobile = Phone.Parse("0912")
+            };
+            user.Permissions.AddRange(permissions.Select(p => p.ToString()));
+            Assert.Null(User.Add(Database, user));
+            return user;
+        }
+
         public Account NewAccount(string title)
         {
             Account account = new Account { Title = title };
