@@ -1074,3 +1074,218 @@ CREATE OR REPLACE FUNCTION GetMessages(messageid numeric DEFAULT NULL, reference
       AND (GetMessages.mobile IS NULL OR g.Mobile = GetMessages.mobile)
     ORDER BY g.MessageId;
 $$ LANGUAGE sql;
+
+-- E. Transactions, tickets, member balance and member search
+CREATE SEQUENCE IF NOT EXISTS Transaction_TransactionId_seq;
+CREATE TABLE IF NOT EXISTS Transaction (
+    TransactionId numeric PRIMARY KEY DEFAULT nextval('Transaction_TransactionId_seq'),
+    MemberId integer NOT NULL REFERENCES Member,
+    AccountId integer NOT NULL REFERENCES Account,
+    UserName text REFERENCES Users,
+    Price integer NOT NULL DEFAULT 0,
+    Date text,
+    Time text,
+    Description text,
+    Type boolean NOT NULL DEFAULT true
+);
+
+CREATE SEQUENCE IF NOT EXISTS Ticket_TicketId_seq;
+CREATE TABLE IF NOT EXISTS Ticket (
+    TicketId numeric PRIMARY KEY DEFAULT nextval('Ticket_TicketId_seq'),
+    CardId text,
+    Gender boolean NOT NULL DEFAULT true,
+    FullName text,
+    Mobile text,
+    UserName text REFERENCES Users,
+    AccountId integer NOT NULL REFERENCES Account,
+    PlanningId integer NOT NULL REFERENCES Planning,
+    Number integer NOT NULL DEFAULT 1,
+    Cost numeric NOT NULL DEFAULT 0,
+    Discount numeric NOT NULL DEFAULT 0,
+    Date text,
+    Time text,
+    LoginDate text,
+    LoginTime text,
+    LogoutTime text
+);
+
+-- Type true is a payment by the member, false a receipt (the club pays the member).
+CREATE OR REPLACE FUNCTION AddNewTransaction(accountid integer DEFAULT NULL, memberid integer DEFAULT NULL,
+    username text DEFAULT NULL, price integer DEFAULT 0, date text DEFAULT NULL, "time" text DEFAULT NULL,
+    description text DEFAULT NULL, type boolean DEFAULT true) RETURNS TABLE ("TransactionId" numeric) AS $$
+    INSERT INTO Transaction (AccountId, MemberId, UserName, Price, Date, Time, Description, Type)
+    VALUES (AddNewTransaction.accountid, AddNewTransaction.memberid, AddNewTransaction.username,
+        AddNewTransaction.price, AddNewTransaction.date, AddNewTransaction."time", AddNewTransaction.description,
+        AddNewTransaction.type)
+    RETURNING TransactionId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditTransaction(transactionid numeric DEFAULT NULL, accountid integer DEFAULT NULL,
+    username text DEFAULT NULL, price integer DEFAULT 0, date text DEFAULT NULL, "time" text DEFAULT NULL,
+    description text DEFAULT NULL, type boolean DEFAULT true) RETURNS void AS $$
+    UPDATE Transaction SET AccountId = EditTransaction.accountid, UserName = EditTransaction.username,
+        Price = EditTransaction.price, Date = EditTransaction.date, Time = EditTransaction."time",
+        Description = EditTransaction.description, Type = EditTransaction.type
+    WHERE TransactionId = EditTransaction.transactionid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteTransaction(transactionid numeric DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Transaction WHERE TransactionId = DeleteTransaction.transactionid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetTransactionById(transactionid numeric DEFAULT NULL) RETURNS SETOF Transaction AS $$
+    SELECT * FROM Transaction t WHERE t.TransactionId = GetTransactionById.transactionid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetTransactions(memberid integer DEFAULT NULL, gender boolean DEFAULT NULL,
+    cardid text DEFAULT NULL, firstname text DEFAULT NULL, lastname text DEFAULT NULL, accountid integer DEFAULT NULL,
+    transactiontype boolean DEFAULT NULL, startdate text DEFAULT NULL, dateout text DEFAULT NULL)
+RETURNS TABLE ("TransactionId" numeric, "MemberId" integer, "CardId" text, "FirstName" text, "LastName" text,
+    "AccountId" integer, "AccountTitle" text, "UserName" text, "Price" integer, "Date" text, "Time" text,
+    "Type" boolean, "Description" text) AS $$
+    SELECT t.TransactionId, m.MemberId, m.CardId, m.FirstName, m.LastName, a.AccountId, a.Title, t.UserName, t.Price,
+        t.Date, t.Time, t.Type, t.Description
+    FROM Transaction t JOIN Member m ON m.MemberId = t.MemberId JOIN Account a ON a.AccountId = t.AccountId
+    WHERE (GetTransactions.memberid IS NULL OR m.MemberId = GetTransactions.memberid)
+      AND (GetTransactions.gender IS NULL OR m.Gender = GetTransactions.gender)
+      AND (GetTransactions.cardid IS NULL OR m.CardId = GetTransactions.cardid)
+      AND (GetTransactions.firstname IS NULL OR strpos(m.FirstName, GetTransactions.firstname) > 0)
+      AND (GetTransactions.lastname IS NULL OR strpos(m.LastName, GetTransactions.lastname) > 0)
+      AND (GetTransactions.accountid IS NULL OR a.AccountId = GetTransactions.accountid)
+      AND (GetTransactions.transactiontype IS NULL OR t.Type = GetTransactions.transactiontype)
+      AND (GetTransactions.startdate IS NULL OR t.Date >= GetTransactions.startdate)
+      AND (GetTransactions.dateout IS NULL OR t.Date <= GetTransactions.dateout)
+    ORDER BY t.Date, t.TransactionId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetTotalPayments(memberid integer DEFAULT NULL) RETURNS TABLE ("totalPayments" integer) AS $$
+    SELECT coalesce(sum(t.Price), 0)::int FROM Transaction t WHERE t.MemberId = GetTotalPayments.memberid AND t.Type;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetTotalReceipts(memberid integer DEFAULT NULL) RETURNS TABLE ("totalReceipts" integer) AS $$
+    SELECT coalesce(sum(t.Price), 0)::int FROM Transaction t WHERE t.MemberId = GetTotalReceipts.memberid AND NOT t.Type;
+$$ LANGUAGE sql;
+
+-- The member's charges: Cost - Discount over the registrations and the sales.
+CREATE OR REPLACE FUNCTION GetTotalCosts(memberid integer DEFAULT NULL) RETURNS TABLE ("totalCosts" numeric) AS $$
+    SELECT coalesce((SELECT sum(r.Cost - r.Discount) FROM Register r WHERE r.MemberId = GetTotalCosts.memberid), 0)
+         + coalesce((SELECT sum(s.Cost - s.Discount) FROM Sale s WHERE s.MemberId = GetTotalCosts.memberid), 0);
+$$ LANGUAGE sql;
+
+-- The balance: > 0 the member owes, < 0 the club owes the member.
+CREATE OR REPLACE FUNCTION MemberBalance(memberid integer) RETURNS numeric AS $$
+    SELECT (SELECT "totalCosts" FROM GetTotalCosts(memberid)) - (SELECT "totalPayments" FROM GetTotalPayments(memberid))
+         + (SELECT "totalReceipts" FROM GetTotalReceipts(memberid));
+$$ LANGUAGE sql STABLE;
+
+CREATE OR REPLACE FUNCTION AddNewTicket(cardid text DEFAULT NULL, gender boolean DEFAULT true, fullname text DEFAULT NULL,
+    mobile text DEFAULT NULL, username text DEFAULT NULL, accountid integer DEFAULT NULL,
+    planningid integer DEFAULT NULL, number integer DEFAULT 1, cost numeric DEFAULT 0, discount numeric DEFAULT 0,
+    date text DEFAULT NULL, "time" text DEFAULT NULL, logindate text DEFAULT NULL, logintime text DEFAULT NULL,
+    logouttime text DEFAULT NULL) RETURNS TABLE ("TicketId" numeric) AS $$
+    INSERT INTO Ticket (CardId, Gender, FullName, Mobile, UserName, AccountId, PlanningId, Number, Cost, Discount, Date,
+        Time, LoginDate, LoginTime, LogoutTime)
+    VALUES (AddNewTicket.cardid, AddNewTicket.gender, AddNewTicket.fullname, AddNewTicket.mobile,
+        AddNewTicket.username, AddNewTicket.accountid, AddNewTicket.planningid, AddNewTicket.number, AddNewTicket.cost,
+        AddNewTicket.discount, AddNewTicket.date, AddNewTicket."time", AddNewTicket.logindate, AddNewTicket.logintime,
+        AddNewTicket.logouttime)
+    RETURNING TicketId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditTicket(ticketid numeric DEFAULT NULL, cardid text DEFAULT NULL, gender boolean DEFAULT true,
+    fullname text DEFAULT NULL, mobile text DEFAULT NULL, username text DEFAULT NULL, accountid integer DEFAULT NULL,
+    planningid integer DEFAULT NULL, number integer DEFAULT 1, cost numeric DEFAULT 0, discount numeric DEFAULT 0,
+    date text DEFAULT NULL, "time" text DEFAULT NULL, logindate text DEFAULT NULL, logintime text DEFAULT NULL,
+    logouttime text DEFAULT NULL) RETURNS void AS $$
+    UPDATE Ticket SET CardId = EditTicket.cardid, Gender = EditTicket.gender, FullName = EditTicket.fullname,
+        Mobile = EditTicket.mobile, UserName = EditTicket.username, AccountId = EditTicket.accountid,
+        PlanningId = EditTicket.planningid, Number = EditTicket.number, Cost = EditTicket.cost,
+        Discount = EditTicket.discount, Date = EditTicket.date, Time = EditTicket."time",
+        LoginDate = EditTicket.logindate, LoginTime = EditTicket.logintime, LogoutTime = EditTicket.logouttime
+    WHERE TicketId = EditTicket.ticketid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteTicket(ticketid numeric DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Ticket WHERE TicketId = DeleteTicket.ticketid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetTickets(ticketid numeric DEFAULT NULL, cardid text DEFAULT NULL, fullname text DEFAULT NULL,
+    gender boolean DEFAULT NULL, accountid integer DEFAULT NULL, planningid integer DEFAULT NULL,
+    coach text DEFAULT NULL, sport text DEFAULT NULL, startdate text DEFAULT NULL, dateout text DEFAULT NULL)
+RETURNS TABLE ("TicketId" numeric, "CardId" text, "Gender" boolean, "FullName" text, "Mobile" text, "Number" integer,
+    "Cost" numeric, "Discount" numeric, "Date" text, "Time" text, "LoginDate" text, "LoginTime" text,
+    "LogoutTime" text, "PlanningId" integer, "Title" text, "Sport" text, "Coach" text, "AccountId" integer,
+    "AccountTitle" text, "Username" text) AS $$
+    SELECT t.TicketId, t.CardId, t.Gender, t.FullName, t.Mobile, t.Number, t.Cost, t.Discount, t.Date, t.Time,
+        t.LoginDate, t.LoginTime, t.LogoutTime, p.PlanningId, p.Title, p.Sport, p.Coach, a.AccountId, a.Title, t.UserName
+    FROM Ticket t JOIN Planning p ON p.PlanningId = t.PlanningId JOIN Account a ON a.AccountId = t.AccountId
+    WHERE (GetTickets.ticketid IS NULL OR t.TicketId = GetTickets.ticketid)
+      AND (GetTickets.cardid IS NULL OR t.CardId = GetTickets.cardid)
+      AND (GetTickets.fullname IS NULL OR strpos(t.FullName, GetTickets.fullname) > 0)
+      AND (GetTickets.gender IS NULL OR t.Gender = GetTickets.gender)
+      AND (GetTickets.accountid IS NULL OR t.AccountId = GetTickets.accountid)
+      AND (GetTickets.planningid IS NULL OR t.PlanningId = GetTickets.planningid)
+      AND (GetTickets.coach IS NULL OR strpos(p.Coach, GetTickets.coach) > 0)
+      AND (GetTickets.sport IS NULL OR strpos(p.Sport, GetTickets.sport) > 0)
+      AND (GetTickets.startdate IS NULL OR t.Date >= GetTickets.startdate)
+      AND (GetTickets.dateout IS NULL OR t.Date <= GetTickets.dateout)
+    ORDER BY t.TicketId;
+$$ LANGUAGE sql;
+
+-- Members matching every filter sent, with three status words judged on Date: the balance
+-- (Debtor), a registration valid on the day (Validation) and the insurance (InsuranceValidation).
+-- A six-character birthday bound ("/MM/dd") is compared with the same slice of BirthDay.
+CREATE OR REPLACE FUNCTION GetMembers(date text DEFAULT NULL, memberid integer DEFAULT NULL, gender boolean DEFAULT NULL,
+    cardid text DEFAULT NULL, firstname text DEFAULT NULL, lastname text DEFAULT NULL, jobtitle text DEFAULT NULL,
+    presentationid integer DEFAULT NULL, groupid integer DEFAULT NULL, reagent text DEFAULT NULL,
+    startbirthday text DEFAULT NULL, endbirthday text DEFAULT NULL, marriagedate text DEFAULT NULL,
+    startinsurance text DEFAULT NULL, endinsurance text DEFAULT NULL, expirestartdate text DEFAULT NULL,
+    expireenddate text DEFAULT NULL, registerstartdate text DEFAULT NULL, registerenddate text DEFAULT NULL,
+    debtor text DEFAULT NULL, validation text DEFAULT NULL, insurance text DEFAULT NULL,
+    planningid integer DEFAULT NULL)
+RETURNS TABLE ("MemberId" integer, "CardId" text, "Date" text, "FirstName" text, "LastName" text, "FatherName" text,
+    "BirthDay" text, "MarriageDate" text, "NationalId" text, "Enabled" boolean, "Gender" boolean, "JobTitle" text,
+    "HomePhone" text, "Mobile" text, "Address" text, "Reagent" text, "Description" text, "Email" text,
+    "Insurance" text, "ExpirationDate" text, "ShopEnabled" boolean, "GroupID" integer, "PresentationID" integer,
+    "Debtor" text, "Validation" text, "InsuranceValidation" text) AS $$
+    SELECT s.* FROM (
+        SELECT m.MemberId, m.CardId, m.Date, m.FirstName, m.LastName, m.FatherName, m.BirthDay, m.MarriageDate,
+            m.NationalId, m.Enabled, m.Gender, m.JobTitle, m.HomePhone, m.Mobile, m.Address, m.Reagent, m.Description,
+            m.Email, m.Insurance, m.ExpirationDate, m.ShopEnabled, m.GroupID, m.PresentationID,
+            CASE sign(MemberBalance(m.MemberId)) WHEN 1 THEN 'بدهکار' WHEN -1 THEN 'بستانکار' ELSE 'عادی' END
+                AS DebtorWord,
+            CASE WHEN EXISTS (SELECT 1 FROM Register r JOIN Planning p ON p.PlanningId = r.PlanningId
+                              WHERE r.MemberId = m.MemberId AND RegisterIsValid(r, p.Validity, GetMembers.date))
+                 THEN 'معتبر' ELSE 'نامعتبر' END AS ValidationWord,
+            CASE WHEN m.ExpirationDate >= GetMembers.date THEN 'معتبر' ELSE 'نامعتبر' END AS InsuranceWord
+        FROM Member m
+        WHERE (GetMembers.memberid IS NULL OR m.MemberId = GetMembers.memberid)
+          AND (GetMembers.gender IS NULL OR m.Gender = GetMembers.gender)
+          AND (GetMembers.cardid IS NULL OR m.CardId = GetMembers.cardid)
+          AND (GetMembers.firstname IS NULL OR strpos(m.FirstName, GetMembers.firstname) > 0)
+          AND (GetMembers.lastname IS NULL OR strpos(m.LastName, GetMembers.lastname) > 0)
+          AND (GetMembers.jobtitle IS NULL OR strpos(m.JobTitle, GetMembers.jobtitle) > 0)
+          AND (GetMembers.presentationid IS NULL OR m.PresentationID = GetMembers.presentationid)
+          AND (GetMembers.groupid IS NULL OR m.GroupID = GetMembers.groupid)
+          AND (GetMembers.reagent IS NULL OR strpos(m.Reagent, GetMembers.reagent) > 0)
+          AND (GetMembers.startbirthday IS NULL OR CASE WHEN length(GetMembers.startbirthday) = 6
+               THEN substr(m.BirthDay, 5, 6) >= GetMembers.startbirthday ELSE m.BirthDay >= GetMembers.startbirthday END)
+          AND (GetMembers.endbirthday IS NULL OR CASE WHEN length(GetMembers.endbirthday) = 6
+               THEN substr(m.BirthDay, 5, 6) <= GetMembers.endbirthday ELSE m.BirthDay <= GetMembers.endbirthday END)
+          AND (GetMembers.marriagedate IS NULL OR substr(m.MarriageDate, 5, 6) = GetMembers.marriagedate)
+          AND (GetMembers.startinsurance IS NULL OR m.ExpirationDate >= GetMembers.startinsurance)
+          AND (GetMembers.endinsurance IS NULL OR m.ExpirationDate <= GetMembers.endinsurance)
+          AND (GetMembers.expirestartdate IS NULL AND GetMembers.expireenddate IS NULL
+               OR EXISTS (SELECT 1 FROM Register r WHERE r.MemberId = m.MemberId
+                          AND (GetMembers.expirestartdate IS NULL OR r.DateOut >= GetMembers.expirestartdate)
+                          AND (GetMembers.expireenddate IS NULL OR r.DateOut <= GetMembers.expireenddate)))
+          AND (GetMembers.registerstartdate IS NULL OR m.Date >= GetMembers.registerstartdate)
+          AND (GetMembers.registerenddate IS NULL OR m.Date <= GetMembers.registerenddate)
+          AND (GetMembers.planningid IS NULL
+               OR EXISTS (SELECT 1 FROM Register r WHERE r.MemberId = m.MemberId AND r.PlanningId = GetMembers.planningid))
+    ) s
+    WHERE (GetMembers.debtor IS NULL OR s.DebtorWord = GetMembers.debtor)
+      AND (GetMembers.validation IS NULL OR s.ValidationWord = GetMembers.validation)
+      AND (GetMembers.insurance IS NULL OR s.InsuranceWord = GetMembers.insurance)
+    ORDER BY s.MemberId;
+$$ LANGUAGE sql;
