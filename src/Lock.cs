@@ -382,9 +382,7 @@ namespace Log
                 output += "\r\nشماره قفل : " + Number.ToString();
                 output += "\r\nشماره پورت : " + Port;
                 output += "\r\nشماره رله : " + Relay.ToString();
-                // Appended without a line break, so this label runs straight on from the relay
-                // number.
-                output += this.Busy ? "تحویل از عضو" : "تحویل به عضو";
+                output += "\r\n" + (this.Busy ? "تحویل از عضو" : "تحویل به عضو");
 
                 return output;
 

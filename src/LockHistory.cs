@@ -79,17 +79,17 @@ namespace Log
             l.Add(new SqlParameter("@StartDate", StartDate));
             l.Add(new SqlParameter("@LastDate", LastDate));
 
-            // -1 means no hour bound. HoursFrom 8 becomes Time(8, 59, 59) and HoursTo 17 becomes
-            // Time(17, 0, 0), both sent as text.
+            // -1 means no hour bound. HoursFrom 8 becomes Time(8, 0, 0) and HoursTo 17 becomes
+            // Time(17, 59, 59), both sent as text.
             if (HoursFrom != -1)
             {
-                Time x = new Time(HoursFrom, 59, 59);
+                Time x = new Time(HoursFrom, 0, 0);
                 l.Add(new SqlParameter("@HoursFrom", x.ToString()));
             }
 
             if (HoursTo != -1)
             {
-                Time x = new Time(HoursTo, 0, 0);
+                Time x = new Time(HoursTo, 59, 59);
                 l.Add(new SqlParameter("@HoursTo", x.ToString()));
             }
 

@@ -1289,3 +1289,148 @@ RETURNS TABLE ("MemberId" integer, "CardId" text, "Date" text, "FirstName" text,
       AND (GetMembers.insurance IS NULL OR s.InsuranceWord = GetMembers.insurance)
     ORDER BY s.MemberId;
 $$ LANGUAGE sql;
+
+-- F. Lockers
+CREATE TABLE IF NOT EXISTS Lock (
+    LockId serial PRIMARY KEY,
+    Category text,
+    Number integer NOT NULL DEFAULT 0,
+    Port text,
+    Address integer NOT NULL DEFAULT 0,
+    Relay integer NOT NULL DEFAULT 0,
+    Busy boolean NOT NULL DEFAULT false,
+    Enabled boolean NOT NULL DEFAULT true
+);
+
+CREATE TABLE IF NOT EXISTS LockSalon (
+    LockId integer NOT NULL REFERENCES Lock ON DELETE CASCADE,
+    SalonId integer NOT NULL REFERENCES Salon,
+    PRIMARY KEY (LockId, SalonId)
+);
+
+-- Type false hands the key to the member, true takes it back.
+CREATE TABLE IF NOT EXISTS LockHistory (
+    LockHistoryId serial PRIMARY KEY,
+    LockId integer NOT NULL REFERENCES Lock,
+    MemberId integer NOT NULL REFERENCES Member,
+    Date text,
+    Time text,
+    Type boolean NOT NULL
+);
+
+-- A key is out while the latest history row of its lock is a hand-out.
+CREATE OR REPLACE VIEW KeyOut AS
+    SELECT h.* FROM (SELECT DISTINCT ON (LockId) * FROM LockHistory ORDER BY LockId, LockHistoryId DESC) h
+    WHERE NOT h.Type;
+
+CREATE OR REPLACE FUNCTION AddNewLock(category text DEFAULT NULL, number integer DEFAULT 0, port text DEFAULT NULL,
+    address integer DEFAULT 0, relay integer DEFAULT 0, busy boolean DEFAULT false, enabled boolean DEFAULT true)
+RETURNS TABLE ("LockId" numeric) AS $$
+    INSERT INTO Lock (Category, Number, Port, Address, Relay, Busy, Enabled)
+    VALUES (category, number, port, address, relay, busy, enabled)
+    RETURNING LockId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION EditLock(lockid integer DEFAULT NULL, category text DEFAULT NULL, number integer DEFAULT 0,
+    port text DEFAULT NULL, address integer DEFAULT 0, relay integer DEFAULT 0, busy boolean DEFAULT false,
+    enabled boolean DEFAULT true) RETURNS void AS $$
+    UPDATE Lock SET Category = EditLock.category, Number = EditLock.number, Port = EditLock.port,
+        Address = EditLock.address, Relay = EditLock.relay, Busy = EditLock.busy, Enabled = EditLock.enabled
+    WHERE LockId = EditLock.lockid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeleteLock(lockid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM Lock WHERE LockId = DeleteLock.lockid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLocks(lockid integer DEFAULT NULL, number integer DEFAULT NULL, category text DEFAULT NULL)
+RETURNS SETOF Lock AS $$
+    SELECT * FROM Lock l
+    WHERE (GetLocks.lockid IS NULL OR l.LockId = GetLocks.lockid)
+      AND (GetLocks.number IS NULL OR l.Number = GetLocks.number)
+      AND (GetLocks.category IS NULL OR l.Category = GetLocks.category)
+    ORDER BY l.Category, l.Number;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLockCategories() RETURNS TABLE ("Category" text) AS $$
+    SELECT DISTINCT Category FROM Lock ORDER BY 1;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION AddNewLockSalon(salonid integer DEFAULT NULL, lockid integer DEFAULT NULL) RETURNS void AS $$
+    INSERT INTO LockSalon (SalonId, LockId) VALUES (salonid, lockid);
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION ClearLockSalons(lockid integer DEFAULT NULL) RETURNS void AS $$
+    DELETE FROM LockSalon WHERE LockId = ClearLockSalons.lockid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLockSalons(lockid integer DEFAULT NULL) RETURNS TABLE ("SalonID" integer) AS $$
+    SELECT s.SalonId FROM LockSalon s WHERE s.LockId = GetLockSalons.lockid ORDER BY s.SalonId;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLocksBySalon(salonid integer DEFAULT NULL) RETURNS SETOF Lock AS $$
+    SELECT * FROM Lock l
+    WHERE GetLocksBySalon.salonid IS NULL
+       OR EXISTS (SELECT 1 FROM LockSalon s WHERE s.LockId = l.LockId AND s.SalonId = GetLocksBySalon.salonid)
+    ORDER BY l.Category, l.Number;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetKey(lockid integer DEFAULT NULL)
+RETURNS TABLE ("Date" text, "Time" text, "MemberID" integer) AS $$
+    SELECT k.Date, k.Time, k.MemberId FROM KeyOut k WHERE k.LockId = GetKey.lockid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLockMember(lockid integer DEFAULT NULL) RETURNS TABLE ("MemberID" integer) AS $$
+    SELECT k.MemberId FROM KeyOut k WHERE k.LockId = GetLockMember.lockid;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetDelivredLocks(memberid integer DEFAULT NULL, category text DEFAULT NULL,
+    salonid integer DEFAULT NULL) RETURNS SETOF Lock AS $$
+    SELECT l.* FROM Lock l JOIN KeyOut k ON k.LockId = l.LockId
+    WHERE (GetDelivredLocks.memberid IS NULL OR k.MemberId = GetDelivredLocks.memberid)
+      AND (GetDelivredLocks.category IS NULL OR l.Category = GetDelivredLocks.category)
+      AND (GetDelivredLocks.salonid IS NULL
+           OR EXISTS (SELECT 1 FROM LockSalon s WHERE s.LockId = l.LockId AND s.SalonId = GetDelivredLocks.salonid))
+    ORDER BY l.Category, l.Number;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeliveryLockToMember(memberid integer DEFAULT NULL, lockid integer DEFAULT NULL,
+    date text DEFAULT NULL, "time" text DEFAULT NULL) RETURNS TABLE ("LockHistoryID" numeric) AS $$
+    INSERT INTO LockHistory (MemberId, LockId, Date, Time, Type)
+    VALUES (DeliveryLockToMember.memberid, DeliveryLockToMember.lockid, DeliveryLockToMember.date,
+        DeliveryLockToMember."time", false)
+    RETURNING LockHistoryId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION DeliveryLockFromMember(memberid integer DEFAULT NULL, lockid integer DEFAULT NULL,
+    date text DEFAULT NULL, "time" text DEFAULT NULL) RETURNS TABLE ("LockHistoryID" numeric) AS $$
+    INSERT INTO LockHistory (MemberId, LockId, Date, Time, Type)
+    VALUES (DeliveryLockFromMember.memberid, DeliveryLockFromMember.lockid, DeliveryLockFromMember.date,
+        DeliveryLockFromMember."time", true)
+    RETURNING LockHistoryId::numeric;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION GetLockHistories(cardid text DEFAULT NULL, firstname text DEFAULT NULL,
+    lastname text DEFAULT NULL, busy boolean DEFAULT NULL, gender boolean DEFAULT NULL, category text DEFAULT NULL,
+    lockid integer DEFAULT NULL, type boolean DEFAULT NULL, startdate text DEFAULT NULL, lastdate text DEFAULT NULL,
+    hoursfrom text DEFAULT NULL, hoursto text DEFAULT NULL)
+RETURNS TABLE ("LockHistoryID" integer, "LockId" integer, "Category" text, "Number" integer, "Busy" boolean,
+    "MemberId" integer, "CardId" text, "FirstName" text, "LastName" text, "Gender" boolean, "Date" text, "Time" text,
+    "Type" boolean) AS $$
+    SELECT h.LockHistoryId, l.LockId, l.Category, l.Number, l.Busy, m.MemberId, m.CardId, m.FirstName, m.LastName,
+        m.Gender, h.Date, h.Time, h.Type
+    FROM LockHistory h JOIN Lock l ON l.LockId = h.LockId JOIN Member m ON m.MemberId = h.MemberId
+    WHERE (GetLockHistories.cardid IS NULL OR m.CardId = GetLockHistories.cardid)
+      AND (GetLockHistories.firstname IS NULL OR strpos(m.FirstName, GetLockHistories.firstname) > 0)
+      AND (GetLockHistories.lastname IS NULL OR strpos(m.LastName, GetLockHistories.lastname) > 0)
+      AND (GetLockHistories.busy IS NULL OR l.Busy = GetLockHistories.busy)
+      AND (GetLockHistories.gender IS NULL OR m.Gender = GetLockHistories.gender)
+      AND (GetLockHistories.category IS NULL OR l.Category = GetLockHistories.category)
+      AND (GetLockHistories.lockid IS NULL OR l.LockId = GetLockHistories.lockid)
+      AND (GetLockHistories.type IS NULL OR h.Type = GetLockHistories.type)
+      AND (GetLockHistories.startdate IS NULL OR h.Date >= GetLockHistories.startdate)
+      AND (GetLockHistories.lastdate IS NULL OR h.Date <= GetLockHistories.lastdate)
+      AND (GetLockHistories.hoursfrom IS NULL OR h.Time >= GetLockHistories.hoursfrom)
+      AND (GetLockHistories.hoursto IS NULL OR h.Time <= GetLockHistories.hoursto)
+    ORDER BY h.LockHistoryId;
+$$ LANGUAGE sql;
