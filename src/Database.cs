@@ -247,10 +247,9 @@ namespace Log
                     if (GetFileRestored(ConnectionString, databaseName, "", backupPath, ref  DataFile, ref LogFile))
                     {
                         SQL = PrepareCommand("RestoreFinall.sql", databaseName, databasePath, backupPath);
-                        bool t = ExecuteSQLCommand(ConnectionString, SQL);
                         SQL = SQL.Replace("%OldData%", DataFile).Replace("%OldLog%", LogFile);
-                        bool t2 = ExecuteSQLCommand(ConnectionString, SQL);
-                        return t && t2;
+                        bool t = ExecuteSQLCommand(ConnectionString, SQL);
+                        return t;
                     }
                 }
             }
@@ -417,6 +416,7 @@ namespace Log
         {
 
             SqlConnection cn = null;
+            bool created = false;
             try
             {
                 string ConnectionString = "Server=" + serverName + ";Trusted_Connection=True;Connect Timeout=1;Max Pool Size=1;Connection Lifetime=10;";
@@ -428,7 +428,7 @@ namespace Log
                     ";EXEC sp_changedbowner '" + QuoteString(userName) + "';";
 
                 cm.ExecuteNonQuery();
-
+                created = true;
             }
             catch { }
             try
@@ -436,7 +436,7 @@ namespace Log
                 cn.Close();
             }
             catch { }
-            return false;
+            return created;
         }
 
         private static string QuoteName(string value)

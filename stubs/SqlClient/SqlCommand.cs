@@ -1,6 +1,6 @@
 // Stand-in for SQL Server's client (System.Data.SqlClient): runs a command on PostgreSQL through
 // Npgsql. A stored procedure runs as SELECT * FROM name("param" => $1, ...); text goes as it is,
-// with its @parameters.
+// with its @parameters, but for the SQL Server administration statements (see Administration).
 using System.Text;
 using Npgsql;
 
@@ -9,6 +9,11 @@ namespace System.Data.SqlClient
     public class SqlCommand : IDisposable
     {
         private SqlConnection connection;
+
+        internal SqlConnection Connection
+        {
+            get { return connection; }
+        }
 
         public string CommandText { get; set; }
         public CommandType CommandType { get; set; }
@@ -59,6 +64,8 @@ namespace System.Data.SqlClient
             {
                 try
                 {
+                    if (CommandType == CommandType.Text && Administration.Execute(this, connection.Connection))
+                        return -1;
                     return command.ExecuteNonQuery();
                 }
                 catch (NpgsqlException ex)
@@ -73,6 +80,12 @@ namespace System.Data.SqlClient
             NpgsqlCommand command = Build();
             try
             {
+                SqlDataReader administration = CommandType == CommandType.Text ? Administration.Read(this, connection.Connection) : null;
+                if (administration != null)
+                {
+                    command.Dispose();
+                    return administration;
+                }
                 return new SqlDataReader(command.ExecuteReader(), command);
             }
             catch (NpgsqlException ex)

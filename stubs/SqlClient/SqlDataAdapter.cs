@@ -13,9 +13,28 @@ namespace System.Data.SqlClient
             command = selectCommand;
         }
 
+        /// <summary>
+        /// Opens a closed connection for the fill and closes it again, as SQL Server's adapter does.
+        /// </summary>
         public int Fill(DataTable dataTable)
         {
-            using (SqlDataReader reader = command.ExecuteReader())
+            bool closed = command.Connection.State == ConnectionState.Closed;
+            if (closed)
+                command.Connection.Open();
+            try
+            {
+                return Fill(dataTable, command.ExecuteReader());
+            }
+            finally
+            {
+                if (closed)
+                    command.Connection.Close();
+            }
+        }
+
+        private static int Fill(DataTable dataTable, SqlDataReader source)
+        {
+            using (SqlDataReader reader = source)
             {
                 DbDataReader rows = reader.Reader;
                 for (int i = 0; i < rows.FieldCount; i++)

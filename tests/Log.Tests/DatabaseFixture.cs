@@ -21,9 +21,14 @@ namespace Log.Tests
 
         public DatabaseFixture()
         {
-            Run(null, "CREATE DATABASE \"" + Name + "\"");
-            Run(Name, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Schema.sql")));
+            CreateDatabase(Name);
             Database = new Database(Server, Name, Environment.UserName, "");
+        }
+
+        public void CreateDatabase(string name)
+        {
+            Run(null, "CREATE DATABASE \"" + name + "\"");
+            Run(name, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Schema.sql")));
         }
 
         public void Run(string database, string sql)
