@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -71,6 +72,15 @@ namespace Log.Tests
             Assert.Null(Member.Add(Database, member));
             Assert.NotEqual(0, member.MemberId);
             return member;
+        }
+
+        /// <summary>
+        /// The values of the column that are among the given ones, in the table's order; none for a
+        /// null table. Tests share one database, so they look only at the rows they made.
+        /// </summary>
+        public static T[] Among<T>(DataTable table, string column, params T[] among)
+        {
+            return table == null ? new T[0] : table.AsEnumerable().Select(r => r.Field<T>(column)).Where(among.Contains).ToArray();
         }
 
         /// <summary>

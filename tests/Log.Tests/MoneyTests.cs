@@ -40,7 +40,7 @@ namespace Log.Tests
 
         private static int[] MemberIds(DataTable table, params Member[] among)
         {
-            return table.AsEnumerable().Select(r => r.Field<int>("MemberId")).Where(id => among.Any(m => m.MemberId == id)).ToArray();
+            return DatabaseFixture.Among(table, "MemberId", among.Select(m => m.MemberId).ToArray());
         }
 
         [Fact]
@@ -81,8 +81,7 @@ namespace Log.Tests
             Transaction refund = NewTransaction(man, bank, Transaction.Transaction_Type.Receipt, 20, 0);
             Transaction hers = NewTransaction(woman, cash, Transaction.Transaction_Type.Payment, 50, 0);
             Transaction[] all = { old, refund, hers };
-            Func<DataTable, decimal[]> ids = t => t.AsEnumerable().Select(r => r.Field<decimal>("TransactionId"))
-                .Where(id => all.Any(x => x.TransactionId == id)).ToArray();
+            Func<DataTable, decimal[]> ids = t => DatabaseFixture.Among(t, "TransactionId", all.Select(x => x.TransactionId).ToArray());
 
             Assert.Equal(new[] { old.TransactionId, refund.TransactionId }, ids(Transaction.GetTransactions(db, man.MemberId)));
             Assert.Equal(new[] { hers.TransactionId }, ids(Transaction.GetTransactions(db, 0, woman.CardId)));
@@ -137,8 +136,7 @@ namespace Log.Tests
             Ticket old = NewTicket(name + " old", true, seller, pool, account, -10);
             Ticket hers = NewTicket(name + " her", false, seller, gym, account);
             Ticket[] all = { old, hers };
-            Func<DataTable, decimal[]> ids = t => t.AsEnumerable().Select(r => r.Field<decimal>("TicketId"))
-                .Where(id => all.Any(x => x.TicketId == id)).ToArray();
+            Func<DataTable, decimal[]> ids = t => DatabaseFixture.Among(t, "TicketId", all.Select(x => x.TicketId).ToArray());
 
             Assert.Equal(new[] { old.TicketId, hers.TicketId }, ids(Ticket.GetTickets(db, null, null, null, 0, name)));
             Assert.Equal(new[] { hers.TicketId }, ids(Ticket.GetTickets(db, new Gender(false), FullName: name)));

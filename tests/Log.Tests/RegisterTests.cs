@@ -22,8 +22,7 @@ namespace Log.Tests
 
         private static decimal[] Ids(DataTable table, params Register[] among)
         {
-            return (table == null ? Enumerable.Empty<decimal>() : table.AsEnumerable().Select(r => r.Field<decimal>("RegisterId")))
-                .Where(id => among.Any(r => r.RegisterId == id)).OrderBy(id => id).ToArray();
+            return DatabaseFixture.Among(table, "RegisterId", among.Select(r => r.RegisterId).ToArray());
         }
 
         [Fact]

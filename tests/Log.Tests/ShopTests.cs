@@ -58,7 +58,7 @@ namespace Log.Tests
 
         private static int[] CostIds(DataTable table, params Cost[] among)
         {
-            return table.AsEnumerable().Select(r => r.Field<int>("CostId")).Where(id => among.Any(c => c.CostId == id)).ToArray();
+            return DatabaseFixture.Among(table, "CostId", among.Select(c => c.CostId).ToArray());
         }
 
         [Fact]
@@ -169,8 +169,7 @@ namespace Log.Tests
             Sale.Add(db, recent, man);
             Sale.Add(db, hers, woman);
             Sale[] all = { old, recent, hers };
-            Func<DataTable, decimal[]> ids = t => t.AsEnumerable().Select(r => r.Field<decimal>("SaleId"))
-                .Where(id => all.Any(s => s.SaleId == id)).ToArray();
+            Func<DataTable, decimal[]> ids = t => DatabaseFixture.Among(t, "SaleId", all.Select(s => s.SaleId).ToArray());
 
             Assert.Equal(new[] { old.SaleId, recent.SaleId }, ids(Sale.GetSales(db, 0, man.MemberId)));
             Assert.Equal(new[] { hers.SaleId }, ids(Sale.GetSales(db, 0, 0, new Gender(false))));
