@@ -1006,7 +1006,7 @@ CREATE OR REPLACE FUNCTION GetActivities(username text DEFAULT NULL, tablename t
     timeto text DEFAULT NULL) RETURNS SETOF Activity AS $$
     SELECT * FROM Activity a
     WHERE (GetActivities.username IS NULL OR a.UserName = GetActivities.username)
-      AND (GetActivities.tablename IS NULL OR strpos(a.TableName, GetActivities.tablename) > 0)
+      AND (GetActivities.tablename IS NULL OR a.TableName = GetActivities.tablename)
       AND (GetActivities.recordid IS NULL OR a.RecordedID = GetActivities.recordid)
       AND (GetActivities.datefrom IS NULL OR a.Date >= GetActivities.datefrom)
       AND (GetActivities.dateto IS NULL OR a.Date <= GetActivities.dateto)
@@ -1061,7 +1061,7 @@ CREATE OR REPLACE FUNCTION GetMessages(messageid numeric DEFAULT NULL, reference
     sentdatefinish text DEFAULT NULL, sent boolean DEFAULT NULL, mobile text DEFAULT NULL) RETURNS SETOF Message AS $$
     SELECT * FROM Message g
     WHERE (GetMessages.messageid IS NULL OR g.MessageId = GetMessages.messageid)
-      AND (GetMessages.reference IS NULL OR strpos(g.Reference, GetMessages.reference) > 0)
+      AND (GetMessages.reference IS NULL OR g.Reference = GetMessages.reference)
       AND (GetMessages.referenceid IS NULL OR g.ReferenceId = GetMessages.referenceid)
       AND (GetMessages.value IS NULL OR strpos(g.Value, GetMessages.value) > 0)
       AND (GetMessages.type IS NULL OR g.Type = GetMessages.type)

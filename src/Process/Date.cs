@@ -85,10 +85,13 @@ namespace Process
         }
 
         /// <summary>
-        /// The whole days from Other to this date: positive when this date is later.
+        /// The whole days from Other to this date: positive when this date is later. An unset
+        /// date counts as earlier than every set date, and two unset dates are 0 days apart.
         /// </summary>
         public int Sub(Date Other)
         {
+            if (!set || !Other.set)
+                return (set ? 1 : 0) - (Other.set ? 1 : 0);
             return (ToDateTime() - Other.ToDateTime()).Days;
         }
 

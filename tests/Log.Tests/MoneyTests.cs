@@ -201,6 +201,8 @@ namespace Log.Tests
 
             Assert.Equal(new[] { a.MemberId, b.MemberId }, ids(Member.GetMembers(db, FirstName: token, StartBirthDay: new Date(1403, 5, 20), EndBirthDay: new Date(1403, 5, 20))));
             Assert.Equal(new[] { a.MemberId, c.MemberId }, ids(Member.GetMembers(db, FirstName: token, StartBirthDay: new Date(1370, 1, 1), EndBirthDay: new Date(1370, 12, 29))));
+            Assert.Equal(new[] { a.MemberId, b.MemberId, c.MemberId }, ids(Member.GetMembers(db, FirstName: token, StartBirthDay: Date.Parse(""), EndBirthDay: new Date())));
+            Assert.Equal(new[] { b.MemberId }, ids(Member.GetMembers(db, FirstName: token, StartBirthDay: new Date(1372, 1, 1), EndBirthDay: new Date())));
             Assert.Equal(new[] { a.MemberId }, ids(Member.GetMembers(db, FirstName: token, MarriageDate: new Date(1404, 3, 15))));
             Assert.Equal(new[] { b.MemberId }, ids(Member.GetMembers(db, FirstName: token, StartInsuranceDate: DatabaseFixture.Day(-40), EndInsuranceDate: DatabaseFixture.Day(-20))));
             Assert.Equal(new[] { a.MemberId }, ids(Member.GetMembers(db, FirstName: token, InsuranceStatus: Member.InsuranceStatus.Valid)));

@@ -84,6 +84,10 @@ namespace Log.Tests
             Assert.Equal(new[] { (int)LogType.Edit }, types(Activity.GetActivities(db, user, null, 0, DatabaseFixture.Day(-4), DatabaseFixture.Day(-2))));
             Assert.Equal(new[] { (int)LogType.Login }, types(Activity.GetActivities(db, user, null, 0, null, null, new Time(17, 0, 0), new Time(19, 0, 0))));
             Assert.Null(Activity.GetActivities(db, user, null, 0, DatabaseFixture.Day(-1)).Rows[0].Field<string>("TableName"));
+
+            Assert.Null(Activity.Add(db, user, new Activity { TableName = "Cost", RecordedID = 7, Details = "cost", Type = LogType.Edit, Date = DatabaseFixture.Day(-9), Time = new Time(9, 0, 0) }));
+            Assert.Null(Activity.Add(db, user, new Activity { TableName = "CostCenter", RecordedID = 7, Details = "centre", Type = LogType.Edit, Date = DatabaseFixture.Day(-9), Time = new Time(9, 0, 0) }));
+            Assert.Equal("cost", Activity.GetActivities(db, user, "Cost", 7).Rows.Cast<DataRow>().Single().Field<string>("Details"));
         }
 
         [Fact]
@@ -124,6 +128,9 @@ namespace Log.Tests
             Assert.Equal(new[] { message.MessageId }, ids(Message.GetMessages(db, null, "Member", 42, "birthday", Mobile: mobile)));
             Assert.Equal(new[] { other.MessageId }, ids(Message.GetMessages(db, GenerateDateStart: DatabaseFixture.Day(0), Mobile: mobile)));
             Assert.Equal(new[] { message.MessageId }, ids(Message.GetMessages(db, SentDateStart: DatabaseFixture.Day(0), SentDateFinish: DatabaseFixture.Day(0), Mobile: mobile)));
+            Message longer = new Message { Type = MessageType.Info, Reference = "MemberPlan", ReferenceId = 42, Value = "Plan ready", Mobile = mobile, GenerateDate = DatabaseFixture.Day(0) };
+            Assert.Null(Message.Add(db, longer));
+            Assert.Equal(new[] { message.MessageId }, ids(Message.GetMessages(db, null, "Member", 42, Mobile: mobile)));
 
             Assert.Null(Message.Remove(db, message));
             Assert.Null(Message.GeMessageByID(db, message.MessageId));
