@@ -106,7 +106,10 @@ namespace Log
             ParameterList.Add(new SqlParameter("@Type", Transaction.Type == Transaction_Type.Payment));
             CommandResult Result = Database.Execute("AddNewTransaction", System.Data.CommandType.StoredProcedure, true, ParameterList);
             if (Result != null && Result.Exception == null && Result.DataTable != null && Result.DataTable.Rows.Count == 1)
+            {
                 Transaction._transactionId = (int)Result.DataTable.Rows[0].Field<decimal>("TransactionId");
+                Transaction._AccountId = Account.AccountId;
+            }
             return Result != null ? Result.Exception : null;
         }
 

@@ -51,6 +51,7 @@ namespace Log.Tests
             Transaction payment = NewTransaction(member, cash, Transaction.Transaction_Type.Payment, 300, 0);
             Transaction receipt = NewTransaction(member, cash, Transaction.Transaction_Type.Receipt, 40, 0);
             Assert.NotEqual(0m, payment.TransactionId);
+            Assert.Equal(cash.AccountId, payment.GetAccount(db).AccountId);
 
             Transaction read = Transaction.GetById(db, payment.TransactionId);
             Assert.Equal(new object[] { Transaction.Transaction_Type.Payment, 300, cash.AccountId, "10:30:00", "Payment" },
