@@ -1198,8 +1198,9 @@ CREATE OR REPLACE FUNCTION EditTicket(ticketid numeric DEFAULT NULL, cardid text
     date text DEFAULT NULL, "time" text DEFAULT NULL, logindate text DEFAULT NULL, logintime text DEFAULT NULL,
     logouttime text DEFAULT NULL) RETURNS void AS $$
     UPDATE Ticket SET CardId = EditTicket.cardid, Gender = EditTicket.gender, FullName = EditTicket.fullname,
-        Mobile = EditTicket.mobile, UserName = EditTicket.username, AccountId = EditTicket.accountid,
-        PlanningId = EditTicket.planningid, Number = EditTicket.number, Cost = EditTicket.cost,
+        Mobile = EditTicket.mobile, UserName = COALESCE(EditTicket.username, UserName),
+        AccountId = COALESCE(EditTicket.accountid, AccountId), PlanningId = COALESCE(EditTicket.planningid, PlanningId),
+        Number = EditTicket.number, Cost = EditTicket.cost,
         Discount = EditTicket.discount, Date = EditTicket.date, Time = EditTicket."time",
         LoginDate = EditTicket.logindate, LoginTime = EditTicket.logintime, LogoutTime = EditTicket.logouttime
     WHERE TicketId = EditTicket.ticketid;

@@ -165,8 +165,7 @@ namespace Log
         }
 
         /// <summary>
-        /// The defaults of null are misleading: User, Account and Planning are all dereferenced, so
-        /// leaving any of them out throws NullReferenceException.
+        /// User, Account and Planning are sent only when given; one left out keeps the ticket's own.
         /// </summary>
         public static Exception Edit(Database Database, Ticket Ticket, User User = null, Planning Planning = null, Account Account = null)
         {
@@ -176,9 +175,9 @@ namespace Log
             ParameterList.Add(new SqlParameter("@Gender", Ticket.Gender.ToBoolean()));
             ParameterList.Add(new SqlParameter("@FullName", Ticket.FullName));
             ParameterList.Add(new SqlParameter("@Mobile", Ticket.Mobile.ToString()));
-            ParameterList.Add(new SqlParameter("@UserName", User.UserName));
-            ParameterList.Add(new SqlParameter("@AccountId", Account.AccountId));
-            ParameterList.Add(new SqlParameter("@PlanningId", Planning.PlanningId));
+            if (User != null) ParameterList.Add(new SqlParameter("@UserName", User.UserName));
+            if (Account != null) ParameterList.Add(new SqlParameter("@AccountId", Account.AccountId));
+            if (Planning != null) ParameterList.Add(new SqlParameter("@PlanningId", Planning.PlanningId));
             ParameterList.Add(new SqlParameter("@Number", Ticket.Number));
             ParameterList.Add(new SqlParameter("@Cost", Ticket.Cost));
             ParameterList.Add(new SqlParameter("@Discount", Ticket.Discount));

@@ -116,9 +116,11 @@ namespace Log.Tests
             Assert.Null(Ticket.Edit(db, read, seller, planning, account));
             Assert.Equal(Ticket.TicketStatus.Login, Ticket.GetById(db, ticket.TicketId).Status);
             read.LogoutTime = new Time(17, 45, 0);
-            Assert.Null(Ticket.Edit(db, read, seller, planning, account));
+            Assert.Null(Ticket.Edit(db, read));
             Ticket left = Ticket.GetById(db, ticket.TicketId);
             Assert.Equal(Ticket.TicketStatus.Logout, left.Status);
+            Assert.Equal(new object[] { planning.PlanningId, account.AccountId, seller.UserName },
+                new object[] { left.GetPlanning(db).PlanningId, left.GetAccount(db).AccountId, left.GetUser(db).UserName });
             Assert.Equal(Date.Now().ToString(), left.LoginDate.ToString());
 
             Assert.Null(Ticket.Remove(db, ticket));
