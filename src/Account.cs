@@ -44,13 +44,13 @@ namespace Log
         public static Exception Remove(Database Database, Account Account)
         {
             DataTable table = Transaction.GetTransactions(Database, 0, null, null, null, null, null, null, Account, Transaction.Transaction_Type.All);
-            if (table == null || (table != null && table.Rows.Count == 0))
+            if (table != null && table.Rows.Count == 0)
             {
                 table = Ticket.GetTickets(Database, null, null, null, 0, null, Account);
-                if (table == null || (table != null && table.Rows.Count == 0))
+                if (table != null && table.Rows.Count == 0)
                 {
                     table = Cost.GetCosts(Database, 0, null, null, Account, null, null);
-                    if (table == null || (table != null && table.Rows.Count == 0))
+                    if (table != null && table.Rows.Count == 0)
                     {
                         List<SqlParameter> p = new List<SqlParameter>();
                         p.Add(new SqlParameter("@AccountId", Account.AccountId));

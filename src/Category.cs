@@ -43,13 +43,12 @@ namespace Log
         }
 
         /// <summary>
-        /// Deletion is refused while products use this category. A null product table counts as
-        /// empty, so a failed lookup does not block the delete.
+        /// Deletion is refused while products use this category, and when the product lookup fails.
         /// </summary>
         public static Exception Remove(Database Database, Log.Category Category)
         {
             var table = Product.GetProducts(Database, 0, null, Category, null, null);
-            if (table == null || (table != null && table.Rows.Count == 0))
+            if (table != null && table.Rows.Count == 0)
             {
                 List<SqlParameter> Parameters = new List<SqlParameter>();
                 Parameters.Add(new SqlParameter("@CategoryId", Category.CategoryId));

@@ -63,9 +63,8 @@ namespace Log
         public static Exception Remove(Database Database, CostCenter CostCenter)
         {
             DataTable Costs = Cost.GetCosts(Database, 0, null, null, null, CostCenter, null);
-            // A null table, which a failed lookup also produces, is read as "no costs", so
-            // deletion is then attempted anyway.
-            if (Costs == null || (Costs != null && Costs.Rows.Count == 0))
+            // A null table comes from a failed lookup, which refuses the delete like a used centre.
+            if (Costs != null && Costs.Rows.Count == 0)
             {
                 List<SqlParameter> parameters = new List<SqlParameter>();
                 parameters.Add(new SqlParameter("@CostCenterId", CostCenter.costCenterId));

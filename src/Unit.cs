@@ -61,9 +61,8 @@ namespace Log
         public static Exception Remove(Database Database, Unit Unit)
         {
             DataTable Products = Product.GetProducts(Database, 0, null, null, Unit, null);
-            // A null table, which also comes from a failed lookup, counts as no products, so a
-            // failed check still lets the delete go ahead.
-            if (Products == null || (Products != null && Products.Rows.Count == 0))
+            // A null table comes from a failed lookup, which refuses the delete like a used unit.
+            if (Products != null && Products.Rows.Count == 0)
             {
                 List<SqlParameter> parameters = new List<SqlParameter>();
                 parameters.Add(new SqlParameter("@UnitId", Unit.UnitId));

@@ -12,11 +12,13 @@ namespace Log.Tests
     {
         private readonly DatabaseFixture fixture;
         private readonly Database db;
+        private readonly Database unreachable;
 
         public ShopTests(DatabaseFixture fixture)
         {
             this.fixture = fixture;
             db = fixture.Database;
+            unreachable = new Database(fixture.Server.Split(',')[0] + ",1", fixture.Name, Environment.UserName, "");
         }
 
         private Product NewProduct(string name, Category category = null, Unit unit = null, decimal price = 10)
@@ -73,6 +75,7 @@ namespace Log.Tests
 
             Cost cost = NewCost(NewCostCenter("Repairs"), account, 0, "Paint");
             Assert.IsType<ArgumentException>(Account.Remove(db, account));
+            Assert.IsType<ArgumentException>(Account.Remove(unreachable, account));
 
             Assert.Null(Cost.Remove(db, cost));
             Assert.Null(Account.Remove(db, account));
@@ -96,6 +99,8 @@ namespace Log.Tests
 
             Assert.IsType<ArgumentException>(Category.Remove(db, category));
             Assert.IsType<ArgumentException>(Unit.Remove(db, unit));
+            Assert.IsType<ArgumentException>(Category.Remove(unreachable, category));
+            Assert.IsType<ArgumentException>(Unit.Remove(unreachable, unit));
 
             Assert.Null(Product.Remove(db, product));
             Assert.Null(Category.Remove(db, category));
@@ -208,6 +213,7 @@ namespace Log.Tests
             Assert.Equal(new[] { soap.CostId, mop.CostId }, CostIds(Cost.GetCosts(db, 0, null, null, bank, center), soap, mop));
             Assert.Equal(new[] { mop.CostId }, CostIds(Cost.GetCosts(db, 0, null, null, null, center, "bucket"), soap, mop));
             Assert.IsType<ArgumentException>(CostCenter.Remove(db, center));
+            Assert.IsType<ArgumentException>(CostCenter.Remove(unreachable, center));
 
             Assert.Null(Cost.Remove(db, soap));
             Assert.Null(Cost.Remove(db, mop));
