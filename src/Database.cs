@@ -149,10 +149,11 @@ namespace Log
 
         public static bool IsExist(string serverName, string databaseName)
         {
+            SqlConnection conn = null;
             try
             {
                 string connectionString = "Data Source=" + serverName + "; Integrated Security=True;";
-                SqlConnection conn = new SqlConnection(connectionString);
+                conn = new SqlConnection(connectionString);
                 conn.Open();
                 DataTable databases = conn.GetSchema("Databases");
                 foreach (DataRow database in databases.Rows)
@@ -167,6 +168,7 @@ namespace Log
             }
             catch
             {
+                if (conn != null) conn.Dispose();
                 return true;
             }
             return false;

@@ -430,10 +430,8 @@ namespace Log
             {
                 try
                 {
-                    // Going through int drops any fraction toward zero, so 1234.75 becomes 1234. A
-                    // value outside int range, a DBNull or a wrong column type throws here and
-                    // ends up as zero.
-                    return (decimal)((int)result.DataTable.Rows[0].Field<decimal>("totalCosts"));
+                    // A DBNull or a wrong column type throws here and ends up as zero.
+                    return result.DataTable.Rows[0].Field<decimal>("totalCosts");
                 }
                 catch
                 {
@@ -621,14 +619,14 @@ namespace Log
         /// <returns></returns>
         public static String GenerateCard()
         {
-            // Reads DateTime.Now six separate times. A call that straddles a second or midnight
-            // can mix parts of two moments.
-            int Year = DateTime.Now.Year;
-            int Month = DateTime.Now.Month;
-            int Day = DateTime.Now.Day;
-            int Hour = DateTime.Now.Hour;
-            int Minute = DateTime.Now.Minute;
-            int Second = DateTime.Now.Second;
+            // Reads DateTime.Now once, so every part comes from the same moment.
+            DateTime Now = DateTime.Now;
+            int Year = Now.Year;
+            int Month = Now.Month;
+            int Day = Now.Day;
+            int Hour = Now.Hour;
+            int Minute = Now.Minute;
+            int Second = Now.Second;
             // Always 14 digits: a 4-digit year, then month, day, hour, minute and second, each 2
             // digits. Two calls in the same second return the same number, so uniqueness depends
             // on the caller.
