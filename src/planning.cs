@@ -29,7 +29,7 @@ namespace Log
 		int _SessionCount;
 		bool _Enabled;
 		bool _AllocateLock;
-		TimeTableCollection _Timetablecollection;
+		TimeTableCollection _TimeTableCollection;
 
 
 		//------------------------------------------------
@@ -147,8 +147,8 @@ namespace Log
 
 		public TimeTableCollection timeTableCollection
 		{
-			get { return _Timetablecollection; }
-			set { _Timetablecollection = value; }
+			get { return _TimeTableCollection; }
+			set { _TimeTableCollection = value; }
 		}
 
 
@@ -160,61 +160,61 @@ namespace Log
 		/// Counts the sessions attendable from StartDate to DateOut, both inclusive, by splitting
 		/// the range into 7-day blocks that start on StartDate. In each block it counts the days
 		/// whose day number has a timetable entry, and it caps that count at Max. For example, a
-		/// range of 10 days gives num2 = 10 and num3 = 2, so the blocks are days 1–7 and days 8–10.
+		/// range of 10 days gives days = 10 and blocks = 2, so the blocks are days 1–7 and days 8–10.
 		/// With entries on three weekdays and Max = 2, each block adds at most 2. Any exception is
 		/// swallowed and the total counted so far is returned.
 		/// </summary>
 		public static int GetSessionCount(Planning ObjPlanning, Date StartDate, Date DateOut)
 		{
-			int num = 0;
+			int total = 0;
 			try
 			{
 				// The +1 makes the range inclusive, so a range that starts and ends on the same
 				// date counts as one day.
-				int num2 = DateOut.Sub(StartDate) + 1;
-				int num3 = num2 / 7;
+				int days = DateOut.Sub(StartDate) + 1;
+				int blocks = days / 7;
 				// A partial final week still needs its own block. Without this step, the trailing
 				// days of the range would never be counted.
-				if (num2 % 7 > 0)
+				if (days % 7 > 0)
 				{
-					num3++;
+					blocks++;
 				}
-				for (int i = 0; i < num3; i++)
+				for (int i = 0; i < blocks; i++)
 				{
 					// Both dates are rebuilt from StartDate on every block, because Increment and
 					// Inc change the Date they are called on. Reusing StartDate here would shift
 					// it.
-					Date date = new Date(StartDate.Year, StartDate.Month, StartDate.Day);
-					date.Increment(i * 7);
-					Date date2 = new Date(StartDate.Year, StartDate.Month, StartDate.Day);
-					date2.Increment(i * 7 + 6);
+					Date day = new Date(StartDate.Year, StartDate.Month, StartDate.Day);
+					day.Increment(i * 7);
+					Date blockEnd = new Date(StartDate.Year, StartDate.Month, StartDate.Day);
+					blockEnd.Increment(i * 7 + 6);
 					// The last block is clipped so that no day after DateOut is counted.
-					if (date2.Sub(DateOut) > 0)
+					if (blockEnd.Sub(DateOut) > 0)
 					{
-						date2 = DateOut;
+						blockEnd = DateOut;
 					}
-					int num4 = 0;
-					while (date2.Sub(date) >= 0)
+					int sessions = 0;
+					while (blockEnd.Sub(day) >= 0)
 					{
-						if (ObjPlanning.timeTableCollection.GetByDay(date.GetDayNumber()))
+						if (ObjPlanning.timeTableCollection.GetByDay(day.GetDayNumber()))
 						{
-							num4++;
+							sessions++;
 						}
-						date.Inc();
+						day.Inc();
 					}
 					// Max limits attendance per block, not per calendar week, because the blocks
 					// are aligned to StartDate.
-					if (num4 > ObjPlanning.Max)
+					if (sessions > ObjPlanning.Max)
 					{
-						num4 = ObjPlanning.Max;
+						sessions = ObjPlanning.Max;
 					}
-					num += num4;
+					total += sessions;
 				}
 			}
 			catch
 			{
 			}
-			return num;
+			return total;
 		}
 
 		/// <summary>
