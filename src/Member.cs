@@ -315,9 +315,8 @@ namespace Log
             Parameters.Add(new SqlParameter("@Enabled", Member.Enabled));
             Parameters.Add(new SqlParameter("@Gender", Member.Gender.ToBoolean()));
             byte[] picturebyte = Process.Picture.ToBytes(Member.Picture);
-            // The cast to object makes the call use the (name, value) constructor. A null picture
-            // gives a parameter with a null Value.
-            Parameters.Add(new SqlParameter("@Picture", (object)picturebyte));
+            // A null picture gives a parameter with a null Value.
+            Parameters.Add(new SqlParameter("@Picture", picturebyte));
             Parameters.Add(new SqlParameter("@JobTitle", Member.JobTitle));
             Parameters.Add(new SqlParameter("@HomePhone", Member.HomePhone.ToString()));
             Parameters.Add(new SqlParameter("@Mobile", Member.Mobile.ToString()));
@@ -366,7 +365,7 @@ namespace Log
             Parameters.Add(new SqlParameter("@Enabled", Member.Enabled));
             Parameters.Add(new SqlParameter("@Gender", Member.Gender.ToBoolean()));
             byte[] picturebyte = Process.Picture.ToBytes(Member.Picture);
-            Parameters.Add(new SqlParameter("@Picture", (object)picturebyte));
+            Parameters.Add(new SqlParameter("@Picture", picturebyte));
             Parameters.Add(new SqlParameter("@JobTitle", Member.JobTitle));
             Parameters.Add(new SqlParameter("@HomePhone", Member.HomePhone.ToString()));
             Parameters.Add(new SqlParameter("@Mobile", Member.Mobile.ToString()));
@@ -411,7 +410,7 @@ namespace Log
             // 50 it gives 500 - 300 + 50 = 250. A positive value means the member owes that much;
             // a negative value means the club owes the member. This matches the sign of the last
             // Remained in GetLedger.
-            return -((decimal)(Transaction.GetTotalPayments(Database, Member) - Transaction.GetTotalReceipts(Database,Member)) - GetTotalCost(Database, Member));
+            return -((Transaction.GetTotalPayments(Database, Member) - Transaction.GetTotalReceipts(Database,Member)) - GetTotalCost(Database, Member));
         }
 
         /// <summary>
@@ -515,7 +514,7 @@ namespace Log
                 // members with no group.
                 try
                 {
-                    Member.GroupID = (int?)result.DataTable.Rows[0].Field<int>("GroupID");
+                    Member.GroupID = result.DataTable.Rows[0].Field<int>("GroupID");
                 }
                 catch
                 {
@@ -524,7 +523,7 @@ namespace Log
                 // Same pattern as GroupID: a missing presentation leaves the property null.
                 try
                 {
-                    Member.PresentationID = (int?)result.DataTable.Rows[0].Field<int>("PresentationID");
+                    Member.PresentationID = result.DataTable.Rows[0].Field<int>("PresentationID");
                 }
                 catch
                 {
@@ -586,7 +585,7 @@ namespace Log
                 Member.ShopEnabled = result.DataTable.Rows[0].Field<bool>("ShopEnabled");
                 try
                 {
-                    Member.GroupID = (int?)result.DataTable.Rows[0].Field<int>("GroupID");
+                    Member.GroupID = result.DataTable.Rows[0].Field<int>("GroupID");
                 }
                 catch
                 {
@@ -594,7 +593,7 @@ namespace Log
                 }
                 try
                 {
-                    Member.PresentationID = (int?)result.DataTable.Rows[0].Field<int>("PresentationID");
+                    Member.PresentationID = result.DataTable.Rows[0].Field<int>("PresentationID");
                 }
                 catch
                 {
@@ -672,7 +671,7 @@ namespace Log
                 Member.ShopEnabled = result.DataTable.Rows[0].Field<bool>("ShopEnabled");
                 try
                 {
-                    Member.GroupID = (int?)result.DataTable.Rows[0].Field<int>("GroupID");
+                    Member.GroupID = result.DataTable.Rows[0].Field<int>("GroupID");
                 }
                 catch
                 {
@@ -680,7 +679,7 @@ namespace Log
                 }
                 try
                 {
-                    Member.PresentationID = (int?)result.DataTable.Rows[0].Field<int>("PresentationID");
+                    Member.PresentationID = result.DataTable.Rows[0].Field<int>("PresentationID");
                 }
                 catch
                 {
@@ -948,14 +947,14 @@ namespace Log
                 if (Transaction.Type == Log.Transaction.Transaction_Type.Receipt)
                 {
                     led.Title = "دریافت مبلغ از مجموعه";
-                    led.Debtor = (decimal)Transaction.Price;
+                    led.Debtor = Transaction.Price;
                     led.Creditor = decimal.Zero;
                 }
                 else
                 {
                     led.Title = "پرداخت مبلغ به مجموعه";
                     led.Debtor = decimal.Zero;
-                    led.Creditor = (decimal)Transaction.Price;
+                    led.Creditor = Transaction.Price;
                 }
                 led.Date = Transaction.Date.ToString();
                 Ledgers.Add(led);

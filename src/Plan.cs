@@ -216,14 +216,14 @@ namespace Log
 
             // A missing picture is sent as a one-byte array rather than null, so the procedure
             // always receives a binary value for every picture slot.
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture1", ((object)P1) != null ? P1 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture2", ((object)P2) != null ? P2 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture3", ((object)P3) != null ? P3 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture4", ((object)P4) != null ? P4 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture5", ((object)P5) != null ? P5 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture6", ((object)P6) != null ? P6 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture7", ((object)P7) != null ? P7 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture8", ((object)P8) != null ? P8 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture1", P1 != null ? P1 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture2", P2 != null ? P2 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture3", P3 != null ? P3 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture4", P4 != null ? P4 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture5", P5 != null ? P5 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture6", P6 != null ? P6 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture7", P7 != null ? P7 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture8", P8 != null ? P8 : new byte[1]));
 
             // The true argument is passed here and wherever rows are read back; Remove passes
             // false and reads no table.
@@ -322,14 +322,14 @@ namespace Log
 
             // As in Add, an empty picture slot is sent as a one-byte array, so every slot is
             // written on each edit, including ones the caller left unset.
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture1", ((object)P1) != null ? P1 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture2", ((object)P2) != null ? P2 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture3", ((object)P3) != null ? P3 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture4", ((object)P4) != null ? P4 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture5", ((object)P5) != null ? P5 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture6", ((object)P6) != null ? P6 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture7", ((object)P7) != null ? P7 : new byte[1]));
-            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture8", ((object)P8) != null ? P8 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture1", P1 != null ? P1 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture2", P2 != null ? P2 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture3", P3 != null ? P3 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture4", P4 != null ? P4 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture5", P5 != null ? P5 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture6", P6 != null ? P6 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture7", P7 != null ? P7 : new byte[1]));
+            Parameters.Add(new System.Data.SqlClient.SqlParameter("@Picture8", P8 != null ? P8 : new byte[1]));
 
             CommandResult Result = Database.Execute("EditPlan", System.Data.CommandType.StoredProcedure, true, Parameters);
 

@@ -268,7 +268,7 @@ namespace Log
                     // Duplicate rows for one register are collapsed. Each distinct RegisterID is
                     // fetched once through Register.GetById, in first-seen order, so rows A, B, A
                     // give a list of two registers.
-                    decimal RegisterId = (decimal)Result.DataTable.Rows[i].Field<decimal>("RegisterID");
+                    decimal RegisterId = Result.DataTable.Rows[i].Field<decimal>("RegisterID");
 
                     bool Validator = false;
 

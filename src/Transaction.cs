@@ -107,7 +107,7 @@ namespace Log
             CommandResult Result = Database.Execute("AddNewTransaction", System.Data.CommandType.StoredProcedure, true, ParameterList);
             if (Result != null && Result.Exception == null && Result.DataTable != null && Result.DataTable.Rows.Count == 1)
             {
-                Transaction._transactionId = (int)Result.DataTable.Rows[0].Field<decimal>("TransactionId");
+                Transaction._transactionId = Result.DataTable.Rows[0].Field<decimal>("TransactionId");
                 Transaction._AccountId = Account.AccountId;
             }
             return Result != null ? Result.Exception : null;
@@ -201,7 +201,7 @@ namespace Log
             if (ObjAccount != null) ParameterList.Add(new SqlParameter("@AccountId", ObjAccount.AccountId));
             // The type filter uses the same bool mapping as Add: true for Payment, false for
             // Receipt.
-            if (ObjTransaction_Type != Transaction_Type.All) ParameterList.Add(new SqlParameter("@TransactionType", ObjTransaction_Type == Transaction_Type.Payment ? true : false));
+            if (ObjTransaction_Type != Transaction_Type.All) ParameterList.Add(new SqlParameter("@TransactionType", ObjTransaction_Type == Transaction_Type.Payment));
             // A date whose text form is empty counts as unset and is left out.
             if (StartDate != null && StartDate.ToString() != "") ParameterList.Add(new SqlParameter("@StartDate", StartDate.ToString()));
             if (DateOut != null && DateOut.ToString() != "") ParameterList.Add(new SqlParameter("@DateOut", DateOut.ToString()));

@@ -240,7 +240,7 @@ namespace Log
 				user.FirstName=commandResult.DataTable.Rows[0].Field<string>("FirstName");
 				user.LastName=commandResult.DataTable.Rows[0].Field<string>("LastName");
 				user.Password=commandResult.DataTable.Rows[0].Field<string>("Password");
-				user.Type=(UserType)Enum.Parse(typeof(UserType),commandResult.DataTable.Rows[0].Field<int>("Type").ToString());
+				user.Type=(UserType)commandResult.DataTable.Rows[0].Field<int>("Type");
 
 				user.Permissions=new List<string>(commandResult.DataTable.Rows[0].Field<string>("Permissions").Split(','));
 				user.Mobile=Phone.Parse(commandResult.DataTable.Rows[0].Field<string>("Mobile"));

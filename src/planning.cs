@@ -237,9 +237,8 @@ namespace Log
 			parameter.Add(new SqlParameter("@Validity", Planning.Validity));
 			parameter.Add(new SqlParameter("@Space", Planning.Space));
 			parameter.Add(new SqlParameter("@Percent", Planning.Percent));
-			// Gender is compared as object so that any == operator defined on Gender is not used.
 			// A missing gender is sent as a null bool.
-			parameter.Add(new SqlParameter("@Gender", (object)Planning.Gender == null ? (bool?)null : Planning.Gender.ToBoolean()));
+			parameter.Add(new SqlParameter("@Gender", Planning.Gender == null ? null : Planning.Gender.ToBoolean()));
 			parameter.Add(new SqlParameter("@Cost", Planning.Cost));
 			parameter.Add(new SqlParameter("@Max", Planning.Max));
 			parameter.Add(new SqlParameter("@CapacitySpace", Planning.CapacitySpace));
@@ -280,7 +279,7 @@ namespace Log
 			parameter.Add(new SqlParameter("@Validity", Planning.Validity));
 			parameter.Add(new SqlParameter("@Space", Planning.Space));
 			parameter.Add(new SqlParameter("@Percent", Planning.Percent));
-			parameter.Add(new SqlParameter("@Gender", (object)Planning.Gender == null ? (bool?)null : Planning.Gender.ToBoolean()));
+			parameter.Add(new SqlParameter("@Gender", Planning.Gender == null ? null : Planning.Gender.ToBoolean()));
 			parameter.Add(new SqlParameter("@Cost", Planning.Cost));
 			parameter.Add(new SqlParameter("@Max", Planning.Max));
 			parameter.Add(new SqlParameter("@CapacitySpace", Planning.CapacitySpace));
@@ -383,7 +382,7 @@ namespace Log
 		public static Planning[] GetList(Database Database, string Sport = null, Gender Gender = null, Salon Salon = null, string Coach = null )
 		{
 			List<SqlParameter> parameter = new List<SqlParameter>();
-			if ((object)Gender != null)
+			if (Gender != null)
 				parameter.Add(new SqlParameter("@Gender", Gender.ToBoolean()));
 			if (Sport != null)
 				parameter.Add(new SqlParameter("@Sport", Sport));
@@ -433,7 +432,7 @@ namespace Log
 		public static string[] GetSports(Database Database, Gender Gender = null, Salon Salon = null)
 		{
 			List<SqlParameter> parameter = new List<SqlParameter>();
-			if ((object)Gender != null)
+			if (Gender != null)
 				parameter.Add(new SqlParameter("@Gender", Gender.ToBoolean()));
 			if (Salon != null)
 				parameter.Add(new SqlParameter("@SalonId", Salon.SalonId));
@@ -459,7 +458,7 @@ namespace Log
 			List<SqlParameter> parameter = new List<SqlParameter>();
 			if (Sport !=null)
 				parameter.Add(new SqlParameter("@Sport", Sport));
-			if ((object)Gender != null)
+			if (Gender != null)
 				parameter.Add(new SqlParameter("@Gender", Gender.ToBoolean()));
 			if (Salon != null)
 				parameter.Add(new SqlParameter("@SalonId", Salon.SalonId));
@@ -495,7 +494,7 @@ namespace Log
 			String info = "";
 			info += "عنوان خدمت : " + Title;
 			info += "نوع تردد : " + Validity;
-			info += "جنسیت : " + ((object)Gender)?.ToString();
+			info += "جنسیت : " + Gender?.ToString();
 			info += "مدت زمان : " + Space;
 			info += "مبلغ شهریه : " + Cost;
 			info += "حداکثر حضور در هفته : " + Max;
@@ -639,7 +638,7 @@ namespace Log
 						TimeTable TimeTable = new TimeTable();
 						TimeTable.StartTime = Time.Parse(Exe.DataTable.Rows[i].Field<string>("Starttime"));
 						TimeTable.TimeOut = Time.Parse(Exe.DataTable.Rows[i].Field<string>("Timeout"));
-						TimeTable.Day = (Process.TimeTable.Days)Enum.Parse(typeof(Process.TimeTable.Days), Exe.DataTable.Rows[i].Field<int>("Day").ToString());
+						TimeTable.Day = (Process.TimeTable.Days)Exe.DataTable.Rows[i].Field<int>("Day");
 						// The array grows by one for each row, so after the loop its length equals
 						// the number of rows returned.
 						Array.Resize(ref TimeTables, TimeTables.Length + 1);
