@@ -107,10 +107,7 @@ namespace Log
 
         public override string ToString()
         {
-            string sss = "";
-
-            sss = this.title;
-            return sss;
+            return this.title;
         }
     }
 }

@@ -133,8 +133,7 @@ namespace Log
                 }
                 catch (Exception ex)
                 {
-                    CommandResult result = new CommandResult(ex);
-                    return result;
+                    return new CommandResult(ex);
                 }
                 finally
                 {
@@ -221,15 +220,12 @@ namespace Log
                 string SQL;
                 string DataFile = "";
                 string LogFile = "";
-                string currentDatabase;
-                currentDatabase = databaseName;
 
-                if (GetFileRestored(ConnectionString, currentDatabase, "", backupPath, ref DataFile, ref LogFile))
+                if (GetFileRestored(ConnectionString, databaseName, "", backupPath, ref DataFile, ref LogFile))
                 {
-                    SQL = PrepareCommand("RestoreFinall.sql", currentDatabase, "", backupPath);
+                    SQL = PrepareCommand("RestoreFinall.sql", databaseName, "", backupPath);
                     SQL = SQL.Replace("%OldData%", DataFile).Replace("%OldLog%", LogFile);
-                    bool t = ExecuteSQLCommand(ConnectionString, SQL);
-                    return t;
+                    return ExecuteSQLCommand(ConnectionString, SQL);
                 }
             }
             catch { }
@@ -250,8 +246,7 @@ namespace Log
                     {
                         SQL = PrepareCommand("RestoreFinall.sql", databaseName, databasePath, backupPath);
                         SQL = SQL.Replace("%OldData%", DataFile).Replace("%OldLog%", LogFile);
-                        bool t = ExecuteSQLCommand(ConnectionString, SQL);
-                        return t;
+                        return ExecuteSQLCommand(ConnectionString, SQL);
                     }
                 }
             }

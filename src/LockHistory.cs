@@ -83,14 +83,12 @@ namespace Log
             // Time(17, 59, 59), both sent as text.
             if (HoursFrom != -1)
             {
-                Time x = new Time(HoursFrom, 0, 0);
-                l.Add(new SqlParameter("@HoursFrom", x.ToString()));
+                l.Add(new SqlParameter("@HoursFrom", new Time(HoursFrom, 0, 0).ToString()));
             }
 
             if (HoursTo != -1)
             {
-                Time x = new Time(HoursTo, 59, 59);
-                l.Add(new SqlParameter("@HoursTo", x.ToString()));
+                l.Add(new SqlParameter("@HoursTo", new Time(HoursTo, 59, 59).ToString()));
             }
 
             CommandResult r = Database.Execute("GetLockHistories", CommandType.StoredProcedure, true, l);

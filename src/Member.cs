@@ -491,7 +491,7 @@ namespace Log
                 Member.Date = Date.Parse(result.DataTable.Rows[0].Field<string>("Date"));
                 Member.Address = result.DataTable.Rows[0].Field<String>("Address");
                 Member.BirthDay = Date.Parse(result.DataTable.Rows[0].Field<string>("BirthDay"));
-                Member.MarriageDate = Date.Parse(result.DataTable.Rows[0].Field<string>("MarriageDate")); ;
+                Member.MarriageDate = Date.Parse(result.DataTable.Rows[0].Field<string>("MarriageDate"));
                 Member.Enabled = result.DataTable.Rows[0].Field<bool>("Enabled");
                 Member.CardId = result.DataTable.Rows[0].Field<String>("CardId");
                 Member.Description = result.DataTable.Rows[0].Field<String>("Description");
@@ -503,11 +503,11 @@ namespace Log
                 Member.JobTitle = result.DataTable.Rows[0].Field<String>("JobTitle");
                 // The id is read back from the row rather than copied from the argument.
                 Member.MemberId = result.DataTable.Rows[0].Field<int>("MemberId");
-                Member.Mobile = Phone.Parse(result.DataTable.Rows[0].Field<string>("Mobile")); ;
+                Member.Mobile = Phone.Parse(result.DataTable.Rows[0].Field<string>("Mobile"));
                 Member.NationalId = result.DataTable.Rows[0].Field<String>("NationalId");
                 Member.Reagent = result.DataTable.Rows[0].Field<String>("Reagent");
                 Member.Email = result.DataTable.Rows[0].Field<String>("Email");
-                Member.ExpirationDate = Date.Parse(result.DataTable.Rows[0].Field<string>("ExpirationDate")); ;
+                Member.ExpirationDate = Date.Parse(result.DataTable.Rows[0].Field<string>("ExpirationDate"));
                 Member.Insurance = result.DataTable.Rows[0].Field<String>("Insurance");
                 Member.ShopEnabled = result.DataTable.Rows[0].Field<bool>("ShopEnabled");
                 // Field<int> throws on a DBNull column. Catching it leaves GroupID null for
@@ -532,8 +532,7 @@ namespace Log
                 // A null or undecodable picture is swallowed, and Picture stays null.
                 try
                 {
-                    Image image = Process.Picture.ToImage(result.DataTable.Rows[0].Field<byte[]>("Picture"));
-                    Member.Picture = image;
+                    Member.Picture = Process.Picture.ToImage(result.DataTable.Rows[0].Field<byte[]>("Picture"));
                 }
                 catch
                 {
@@ -565,7 +564,7 @@ namespace Log
                 Member.Date = Date.Parse(result.DataTable.Rows[0].Field<string>("Date"));
                 Member.Address = result.DataTable.Rows[0].Field<String>("Address");
                 Member.BirthDay = Date.Parse(result.DataTable.Rows[0].Field<string>("BirthDay"));
-                Member.MarriageDate = Date.Parse(result.DataTable.Rows[0].Field<string>("MarriageDate")); ;
+                Member.MarriageDate = Date.Parse(result.DataTable.Rows[0].Field<string>("MarriageDate"));
                 Member.Enabled = result.DataTable.Rows[0].Field<bool>("Enabled");
                 Member.CardId = result.DataTable.Rows[0].Field<String>("CardId");
                 Member.Description = result.DataTable.Rows[0].Field<String>("Description");
@@ -576,11 +575,11 @@ namespace Log
                 Member.HomePhone = Phone.Parse(result.DataTable.Rows[0].Field<string>("HomePhone"));
                 Member.JobTitle = result.DataTable.Rows[0].Field<String>("JobTitle");
                 Member.MemberId = result.DataTable.Rows[0].Field<int>("MemberId");
-                Member.Mobile = Phone.Parse(result.DataTable.Rows[0].Field<string>("Mobile")); ;
+                Member.Mobile = Phone.Parse(result.DataTable.Rows[0].Field<string>("Mobile"));
                 Member.NationalId = result.DataTable.Rows[0].Field<String>("NationalId");
                 Member.Reagent = result.DataTable.Rows[0].Field<String>("Reagent");
                 Member.Email = result.DataTable.Rows[0].Field<String>("Email");
-                Member.ExpirationDate = Date.Parse(result.DataTable.Rows[0].Field<string>("ExpirationDate")); ;
+                Member.ExpirationDate = Date.Parse(result.DataTable.Rows[0].Field<string>("ExpirationDate"));
                 Member.Insurance = result.DataTable.Rows[0].Field<String>("Insurance");
                 Member.ShopEnabled = result.DataTable.Rows[0].Field<bool>("ShopEnabled");
                 try
@@ -601,8 +600,7 @@ namespace Log
                 }
                 try
                 {
-                    Image image = Process.Picture.ToImage(result.DataTable.Rows[0].Field<byte[]>("Picture"));
-                    Member.Picture = image;
+                    Member.Picture = Process.Picture.ToImage(result.DataTable.Rows[0].Field<byte[]>("Picture"));
                 }
                 catch
                 {
@@ -651,7 +649,7 @@ namespace Log
                 Member.Date = Date.Parse(result.DataTable.Rows[0].Field<string>("Date"));
                 Member.Address = result.DataTable.Rows[0].Field<String>("Address");
                 Member.BirthDay = Date.Parse(result.DataTable.Rows[0].Field<string>("BirthDay"));
-                Member.MarriageDate = Date.Parse(result.DataTable.Rows[0].Field<string>("MarriageDate")); ;
+                Member.MarriageDate = Date.Parse(result.DataTable.Rows[0].Field<string>("MarriageDate"));
                 Member.Enabled = result.DataTable.Rows[0].Field<bool>("Enabled");
                 Member.CardId = result.DataTable.Rows[0].Field<String>("CardId");
                 Member.Description = result.DataTable.Rows[0].Field<String>("Description");
@@ -662,11 +660,11 @@ namespace Log
                 Member.HomePhone = Phone.Parse(result.DataTable.Rows[0].Field<string>("HomePhone"));
                 Member.JobTitle = result.DataTable.Rows[0].Field<String>("JobTitle");
                 Member.MemberId = result.DataTable.Rows[0].Field<int>("MemberId");
-                Member.Mobile = Phone.Parse(result.DataTable.Rows[0].Field<string>("Mobile")); ;
+                Member.Mobile = Phone.Parse(result.DataTable.Rows[0].Field<string>("Mobile"));
                 Member.NationalId = result.DataTable.Rows[0].Field<String>("NationalId");
                 Member.Reagent = result.DataTable.Rows[0].Field<String>("Reagent");
                 Member.Email = result.DataTable.Rows[0].Field<String>("Email");
-                Member.ExpirationDate = Date.Parse(result.DataTable.Rows[0].Field<string>("ExpirationDate")); ;
+                Member.ExpirationDate = Date.Parse(result.DataTable.Rows[0].Field<string>("ExpirationDate"));
                 Member.Insurance = result.DataTable.Rows[0].Field<String>("Insurance");
                 Member.ShopEnabled = result.DataTable.Rows[0].Field<bool>("ShopEnabled");
                 try
@@ -687,8 +685,7 @@ namespace Log
                 }
                 try
                 {
-                    Image image = Process.Picture.ToImage(result.DataTable.Rows[0].Field<byte[]>("Picture"));
-                    Member.Picture = image;
+                    Member.Picture = Process.Picture.ToImage(result.DataTable.Rows[0].Field<byte[]>("Picture"));
                 }
                 catch
                 {

@@ -314,12 +314,9 @@ namespace Log
                 // The parameterless constructor is used, so RegisterId on the returned entry stays
                 // at the decimal default of zero even though a register may have been passed in.
                 Rollcall OutPut = new Rollcall();
-
-                {
-                    OutPut.date = Process.Date.Parse(Result.DataTable.Rows[0].Field<string>("Date"));
-                    OutPut.loginTime = Time.Parse(Result.DataTable.Rows[0].Field<string>("LoginTime"));
-                    OutPut.logoutTime = Time.Parse(Result.DataTable.Rows[0].Field<string>("LogoutTime"));
-                }
+                OutPut.date = Process.Date.Parse(Result.DataTable.Rows[0].Field<string>("Date"));
+                OutPut.loginTime = Time.Parse(Result.DataTable.Rows[0].Field<string>("LoginTime"));
+                OutPut.logoutTime = Time.Parse(Result.DataTable.Rows[0].Field<string>("LogoutTime"));
                 return OutPut;
             }
 

@@ -158,7 +158,7 @@ namespace Log
                 {
                     // Field<int> throws when the column is DBNull or not an int, and the catch
                     // turns that into 0.
-                    return Result.DataTable.Rows[0].Field<int>("totalPayments"); ;
+                    return Result.DataTable.Rows[0].Field<int>("totalPayments");
                 }
                 catch { return 0; }
             }
@@ -170,7 +170,6 @@ namespace Log
         /// </summary>
         public static int GetTotalReceipts(Database Database, Member Member)
         {
-            int totalReceipts = 0;
             List<SqlParameter> ParameterList = new List<SqlParameter>();
             ParameterList.Add(new SqlParameter("@MemberId", Member.MemberId));
             CommandResult Result = Database.Execute("GetTotalReceipts", System.Data.CommandType.StoredProcedure, true, ParameterList);
@@ -180,9 +179,9 @@ namespace Log
                 {
                     return Result.DataTable.Rows[0].Field<int>("totalReceipts");
                 }
-                catch { return totalReceipts; }
+                catch { return 0; }
             }
-            else return totalReceipts;
+            else return 0;
         }
 
         /// <summary>

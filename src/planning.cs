@@ -328,9 +328,7 @@ namespace Log
 
 			if (Exe != null && Exe.Exception == null && Exe.DataTable != null && Exe.DataTable.Rows.Count == 1)
 			{
-				Salon salon = new Salon();
-				salon = Salon.GetById(Database, Exe.DataTable.Rows[0].Field<int>("salonId"));
-				return salon;
+				return Salon.GetById(Database, Exe.DataTable.Rows[0].Field<int>("salonId"));
 			}
 
 			return null;
