@@ -154,7 +154,7 @@ namespace Log
 
 			parameters.Add(new SqlParameter("@UserName",User.UserName));
 			parameters.Add(new SqlParameter("@Password",User.Password));
-			parameters.Add(new SqlParameter("@Type",2));
+			parameters.Add(new SqlParameter("@Type",(int)UserType.Employee));
 			parameters.Add(new SqlParameter("@FirstName",User.FirstName));
 			parameters.Add(new SqlParameter("@LastName",User.LastName));
 			parameters.Add(new SqlParameter("@Email",User.Email));
