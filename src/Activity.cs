@@ -58,7 +58,7 @@ namespace Log
 
         #endregion
 
-        #region Metods Static :
+        #region Methods Static :
         /// <summary>
         /// TableName and RecordedID are sent together or not at all, so a RecordedID without a
         /// TableName is dropped. Date and Time must be non-null.

@@ -14,7 +14,7 @@ namespace Log
         public Exception Exception;     // Exception of the Query
         public DataTable DataTable;     // Data table of the Query
 
-        // CONSTURCTORS
+        // CONSTRUCTORS
         public CommandResult()
         {
 

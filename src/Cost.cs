@@ -144,7 +144,7 @@ namespace Log
             return null;
         }
         public static DataTable GetCosts(Database Database,
-            int CostId = 0, Date StartDate = null, Date DatOut = null,
+            int CostId = 0, Date StartDate = null, Date DateOut = null,
             Account Account = null, CostCenter CostCenter = null, string Keyword = null)
         {
             List<SqlParameter> l = new List<SqlParameter>();
@@ -155,8 +155,8 @@ namespace Log
             if (StartDate != null && StartDate.IsValid())
                 l.Add(new SqlParameter("@StartDate", StartDate.ToString()));
 
-            if (DatOut != null && DatOut.IsValid())
-                l.Add(new SqlParameter("@DateOut", DatOut.ToString()));
+            if (DateOut != null && DateOut.IsValid())
+                l.Add(new SqlParameter("@DateOut", DateOut.ToString()));
 
             if (Account != null)
                 l.Add(new SqlParameter("@AccountId", Account.AccountId));

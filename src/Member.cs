@@ -399,7 +399,7 @@ namespace Log
         }
 
         /// <summary>
-        /// This function returs the reamaning from member
+        /// This function returns the remaining balance of the member
         /// </summary>
         /// <param name="Database"></param>
         /// <param name="Member"></param>
@@ -727,7 +727,7 @@ namespace Log
         }
 
         /// <summary>
-        /// This function gets membery by the given parameters
+        /// This function gets members by the given parameters
         /// </summary>
         /// <param name="Database"></param>
         /// <param name="MemberId"></param>

@@ -12,10 +12,10 @@ namespace Log
     /// </summary>
     public class Presentation
     {
-        private int Presentationid;
+        private int presentationId;
         public int PresentationId
         {
-            get { return Presentationid; }
+            get { return presentationId; }
         }
         string title;
         public string Title
@@ -74,10 +74,10 @@ namespace Log
             CommandResult Result = Database.Execute("GetPresentations", System.Data.CommandType.StoredProcedure, true, Parameters);
             if (Result != null && Result.Exception == null && Result.DataTable != null && Result.DataTable.Rows.Count == 1)
             {
-                Log.Presentation user = new Presentation();
-                user.Presentationid = Result.DataTable.Rows[0].Field<int>("PresentationId");
-                user.Title = Result.DataTable.Rows[0].Field<string>("Title");
-                return user;
+                Log.Presentation Presentation = new Presentation();
+                Presentation.presentationId = Result.DataTable.Rows[0].Field<int>("PresentationId");
+                Presentation.Title = Result.DataTable.Rows[0].Field<string>("Title");
+                return Presentation;
             }
             return null;
         }
@@ -95,7 +95,7 @@ namespace Log
                 for (int i = 0; i < Result.DataTable.Rows.Count; i++)
                 {
                     Presentation Presentation = new Presentation();
-                    Presentation.Presentationid = Result.DataTable.Rows[i].Field<int>("PresentationId");
+                    Presentation.presentationId = Result.DataTable.Rows[i].Field<int>("PresentationId");
                     Presentation.Title = Result.DataTable.Rows[i].Field<string>("Title");
                     Presentations.Add(Presentation);
                 }

@@ -270,20 +270,20 @@ namespace Log
                     // give a list of two registers.
                     decimal RegisterId = Result.DataTable.Rows[i].Field<decimal>("RegisterID");
 
-                    bool Validator = false;
+                    bool AlreadyListed = false;
 
                     for (int j = 0; j < OutPut.Count; j++)
                     {
                         if (RegisterId == OutPut[j].RegisterId)
                         {
-                            Validator = true;
+                            AlreadyListed = true;
                             break;
                         }
                     }
 
                     // GetById is one further database call per new id, so a result with n distinct
                     // registers costs n + 1 round trips.
-                    if (!Validator)
+                    if (!AlreadyListed)
                         OutPut.Add(Register.GetById(Database, RegisterId));
 
                 }

@@ -12,7 +12,7 @@ namespace Log
     /// </summary>
     public class Salon
     {
-        private int salonid;
+        private int salonId;
         
 		private string title;
 		
@@ -20,7 +20,7 @@ namespace Log
 		{
 			get
 			{
-				return salonid;
+				return salonId;
 			}
 		}
 		
@@ -93,7 +93,7 @@ namespace Log
 			if( result != null && result.Exception == null && result.DataTable != null && result.DataTable.Rows.Count == 1 )
 			{
 			    Salon Salon = new Salon();
-				Salon.salonid = result.DataTable.Rows[0].Field< int >("SalonId");
+				Salon.salonId = result.DataTable.Rows[0].Field< int >("SalonId");
 				Salon.Title = result.DataTable.Rows[0].Field< string >("Title");
 
 				return Salon;
@@ -115,7 +115,7 @@ namespace Log
 				for(int i = 0; i < result.DataTable.Rows.Count; i++)
 				{
 					Salon Salon = new Salon();
-					Salon.salonid = result.DataTable.Rows[i].Field< int >("SalonId");
+					Salon.salonId = result.DataTable.Rows[i].Field< int >("SalonId");
 					Salon.Title = result.DataTable.Rows[i].Field< string >("Title");
 					
 					list.Add(Salon);

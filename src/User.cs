@@ -104,7 +104,7 @@ namespace Log
 			DatabaseSetting,ClientSetting,CardReaderSetting,LockSetting,SmsCenterSetting,
 			RestoreSetting,DateTimeSetting,CardSetting,FishPrintSetting,
 			
-			//Prison
+			//Lock
 			AddLock,EditLock,DeleteLock,ListOfLocks,
 			DeliveryLockToMember,
 			DeliveryLockFromMember,
