@@ -136,11 +136,7 @@ namespace Log
         /// </summary>
         public override string ToString()
         {
-            string str = "";
-
-            str += title;
-
-            return str;
+            return title ?? "";
         }
 
     }

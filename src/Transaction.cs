@@ -82,10 +82,6 @@ namespace Log
 
         #endregion
 
-        #region Ctor :
-
-        #endregion
-
         #region Methods Static : 
         /// <summary>
         /// Inserts the transaction through AddNewTransaction and writes the generated id back into
